@@ -1,0 +1,16 @@
+using UnityEngine;
+
+public class AssignSplatMap : MonoBehaviour 
+{
+	public Texture2D splatMap;
+	
+	public void OnTriggerEnter (Collider other) 
+	{
+		if(other.gameObject.transform.parent.parent.name == "Car")
+			Wheel.splatMap = splatMap;
+	}
+	
+	public void Main () 
+	{
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ColorSelector : MonoBehaviour 
+{
+	public int mynumber;
+	
+	public void OnMouseDown()
+	{
+		GUISettingss.selectedColor=mynumber;
+	}
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+[System.Serializable]
+public class tPoint {
+	public int x;
+	public int z;
+	public bool done = false;
+	public float dist;
+}
