@@ -326,7 +326,7 @@ public partial class track : MonoBehaviour
         road.transform.position = temp;
         road.renderer.enabled = true;
 
-        if (path != String.Empty && (level != ((ModifyTerrain)this.GetComponent("ModifyTerrain")).geoQualityFloat))
+        if (path != String.Empty && (level != geoQualityFloat))
             RoadMeshUpdate(1, 0, String.Empty, true);
 
         if (statusval == 40) {

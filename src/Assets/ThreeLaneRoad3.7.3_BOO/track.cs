@@ -326,6 +326,7 @@ public partial class track  : MonoBehaviour{
 		var heightsArr=(float[,])terrainInfo.GetHeights(0,0,heightMapWidth,heightMapHeight);
 		heightmap=new float[terrainInfo.heightmapWidth*terrainInfo.heightmapHeight];
 		tmpHeightmap=new float[terrainInfo.heightmapWidth*terrainInfo.heightmapHeight];
+		curveHeightmaps=new float[terrainInfo.heightmapWidth*terrainInfo.heightmapHeight];
 		i=0;
 		while(i<terrainInfo.heightmapHeight){
             for (var j=0; j<terrainInfo.heightmapWidth; j++){

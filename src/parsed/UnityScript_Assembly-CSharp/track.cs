@@ -95,6 +95,7 @@ public partial class track  : MonoBehaviour
 	bool autoClosePath;
 	float[] heightmap;
 	float[] tmpHeightmap;
+	float[] curveHeightmaps;
 	bool smoothFlag;
 	float lowerPath;
 	float maxHeighDifCurve;
@@ -206,7 +207,7 @@ public partial class track  : MonoBehaviour
 	int totalPoints;
 	bool addFlag;
 	int splatSize=0;
-	Texture2D myTexture;
+	public Texture2D myTexture;
 	Texture2D mySplatmap;
 	[NonSerialized]
 	public static int xOffSet;
@@ -270,6 +271,14 @@ public partial class track  : MonoBehaviour
 				splatmapFlag
 			}, typeof(MonoBehaviour));
 		}
+	}
+
+	public IEnumerator UpdateTerrainTexs()
+	{
+		while (!ModifyTerrain.splatready)
+			yield return null;
+		statusval = 40;
+		RoadMeshUpdate((int)geoQualityFloat, 0, "", true);
 	}
 
 	public void OnApplicationQuit()

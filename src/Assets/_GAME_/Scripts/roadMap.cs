@@ -67,7 +67,7 @@ public class roadMap : MonoBehaviour
 		splatMeshMaterial.SetTexture("_MainTex",matTex);
         GameObject.Find("orthoMesh").renderer.material=splatMeshMaterial;
 		renderCam=GetComponent<track>().renderCam;
-		GetComponent<track>().road.renderer.material=GetComponent<track>().roadMaterialOrth;
+		track.road.renderer.material=GetComponent<track>().roadMaterialOrth;
 		
 		
 		renderCam.cullingMask=1<<roadlayer;
@@ -153,7 +153,7 @@ public class roadMap : MonoBehaviour
 			renderCam.enabled=false;
 			RenderTexture.active=null;
 			rt.Release();
-			GetComponent<track>().road.renderer.material=GetComponent<track>().roadMaterial;
+			track.road.renderer.material=GetComponent<track>().roadMaterial;
 			return tex2d;
 					
 	}

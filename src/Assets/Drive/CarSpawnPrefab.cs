@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CarSpawnPrefab : MonoBehaviour
+{
+	[System.NonSerialized]
+	public static bool carcreated;
+}
