@@ -14,6 +14,7 @@ public abstract class Harness : IDisposable
 		Environment.SetEnvironmentVariable("ISLANDRACER_PREFS", folder);
 		Engine.Out = output;
 		Engine.Reset();
+		GUIAbout.macappstore = false;
 		Levels.Register(false);
 	}
 
