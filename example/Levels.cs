@@ -87,10 +87,4 @@ public static partial class Levels
 		MainCamera();
 		Make("GUI", null, screen, typeof(GUINavegation), typeof(AudioSource));
 	}
-
-	static void Game(string name)
-	{
-		MainCamera("Camera");
-		Make("GUI", null, typeof(GUINavegation), typeof(AudioSource));
-	}
 }

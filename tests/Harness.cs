@@ -10,8 +10,9 @@ public abstract class Harness : IDisposable
 
 	protected Harness()
 	{
-		Directory.CreateDirectory(folder);
+		Directory.CreateDirectory(Path.Combine(folder, "Documents"));
 		Environment.SetEnvironmentVariable("ISLANDRACER_PREFS", folder);
+		Environment.SetEnvironmentVariable("HOME", folder);
 		Engine.Out = output;
 		Engine.Reset();
 		GUIAbout.macappstore = false;

@@ -44,13 +44,15 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 		public static Object FindObjectOfType(Type t) { Object[] a = FindObjectsOfType(t); return a.Length > 0 ? a[0] : null; }
-		internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o.id = ++nextId; return o; }
+		internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o.id = ++nextId; o.Cloned(); return o; }
+		// A copy keeps no data that it shares with its original.
+		internal virtual void Cloned() { }
 	}
 
 	public class GameObject : Object
 	{
 		internal List<Component> components = new List<Component>();
-		internal bool keep;
+		internal bool keep, prefab;
 		Transform trans;
 		public bool active { get; set; } = true;
 		public int layer { get; set; }

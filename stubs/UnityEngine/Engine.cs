@@ -22,6 +22,14 @@ namespace UnityEngine
 		public static int FrameCount;
 		public static float time, levelLoadTime;
 
+		// Takes an object out of the scene, as a prefab that Instantiate copies into it.
+		public static T Prefab<T>(T o) where T : Object
+		{
+			GameObject g = o as GameObject ?? (o as Component).gameObject;
+			foreach (Transform t in g.GetComponentsInChildren<Transform>()) { t.gameObject.prefab = true; objects.Remove(t.gameObject); }
+			return o;
+		}
+
 		public static void Write(string line) { lock (Out) Out.WriteLine(line); }
 
 		// Forgets every object and static engine state: a test starts from a new player.
@@ -66,7 +74,7 @@ namespace UnityEngine
 			{
 				MonoBehaviour m = pendingAwake[0];
 				pendingAwake.RemoveAt(0);
-				if (!m || m.awoken) continue;
+				if (!m || m.awoken || m.gameObject.prefab) continue;
 				m.awoken = true;
 				Call(m, "Awake");
 				Call(m, "Main");
@@ -221,7 +229,7 @@ namespace UnityEngine
 
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<Object, Object> map)
 		{
-			var g = new GameObject(true) { name = src.name, active = src.active, layer = src.layer, tag = src.tag };
+			var g = new GameObject(true) { name = src.name, prefab = false, active = src.active, layer = src.layer, tag = src.tag };
 			map[src] = g;
 			foreach (Component c in src.components)
 			{
@@ -231,7 +239,6 @@ namespace UnityEngine
 				map[c] = cc;
 				if (cc is Transform t) { g.SetTransform(t); t.children = new List<Transform>(); t.SetParentLocal(parent); }
 				if (cc is Behaviour b) { b.awoken = b.started = false; }
-				(cc as ICloned)?.Cloned();
 				Added(cc);
 			}
 			foreach (Transform ch in src.transform.children) CopyTree(ch.gameObject, g.transform, map);
@@ -254,8 +261,6 @@ namespace UnityEngine
 				}
 		}
 	}
-
-	internal interface ICloned { void Cloned(); }
 
 	internal class DelayedObject : MonoBehaviour
 	{

@@ -176,6 +176,7 @@ namespace UnityEngine
 	{
 		// Seeded by the host (Engine.Seed) so that a run can be repeated.
 		public static System.Random rng = new System.Random();
+		public static int seed { set => rng = new System.Random(value); }
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : rng.Next(min, max);
 		public static float value => (float)rng.NextDouble();

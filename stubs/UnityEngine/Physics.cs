@@ -133,7 +133,9 @@ namespace UnityEngine
 
 	public class MeshCollider : Collider
 	{
-		public Mesh sharedMesh { get; set; }
+		Mesh mesh;
+		// Added beside a MeshFilter, it takes that mesh, as Unity does.
+		public Mesh sharedMesh { get => mesh ?? GetComponent<MeshFilter>()?.sharedMesh; set => mesh = value; }
 		public bool convex { get; set; }
 		internal override bool Raycast(Vector3 o, Vector3 d, float max, out float dist, out Vector3 normal)
 		{
