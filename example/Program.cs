@@ -79,6 +79,8 @@ public static class Program
 		GameObject g = GameObject.Find(name);
 		if (!g) { Engine.Write(name + " is not there"); return; }
 		Rigidbody r = g.rigidbody;
-		Engine.Write(string.Format(CultureInfo.InvariantCulture, "{0} at {1} speed {2:F1} {3}", name, g.transform.position, r ? r.velocity.magnitude : 0, g.active ? "active" : "inactive"));
+		Light light = g.GetComponent<Light>();
+		Engine.Write(string.Format(CultureInfo.InvariantCulture, "{0} at {1} speed {2:F1} {3}{4}", name, g.transform.position, r ? r.velocity.magnitude : 0,
+			g.active ? "active" : "inactive", light ? (light.enabled ? " light on" : " light off") : ""));
 	}
 }

@@ -77,6 +77,7 @@ namespace UnityEngine
 			Broadcast("OnFailedToConnect", NetworkConnectionError.ConnectionFailed);
 			return NetworkConnectionError.ConnectionFailed;
 		}
+		public static Object Instantiate(Object prefab, Vector3 position, Quaternion rotation, int group) => Object.Instantiate(prefab, position, rotation);
 		public static bool HavePublicAddress() => false;
 		public static ConnectionTesterStatus TestConnection() => ConnectionTesterStatus.PublicIPIsConnectable;
 		public static ConnectionTesterStatus TestConnection(bool force) => ConnectionTesterStatus.PublicIPIsConnectable;

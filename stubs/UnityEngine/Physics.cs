@@ -42,7 +42,7 @@ namespace UnityEngine
 		internal Vector3 Inertia()
 		{
 			Vector3 s = Vector3.one;
-			if (GetComponent<BoxCollider>() is BoxCollider b) s = Vector3.Scale(b.size, transform.lossyScale);
+			foreach (BoxCollider b in gameObject.GetComponentsInChildren<BoxCollider>()) { s = Vector3.Scale(b.size, b.transform.lossyScale); break; }
 			return new Vector3(s.y * s.y + s.z * s.z, s.x * s.x + s.z * s.z, s.x * s.x + s.y * s.y) * (mass / 12f);
 		}
 
