@@ -1,21 +1,12 @@
 using System;
-using System.Net;
-using System.Net.Sockets;
 using UnityEngine;
 using Xunit;
 
 public class AboutTests : Harness
 {
-	readonly WebServer server = new WebServer();
-
 	public AboutTests()
 	{
-		var probe = new TcpListener(IPAddress.Loopback, 0);
-		probe.Start();
-		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-		probe.Stop();
-		server.Start(port);
-		Environment.SetEnvironmentVariable("ISLANDRACER_WEB", "http://127.0.0.1:" + port);
+		StartServer();
 		GUIAbout.unlocked = false;
 		GUIAbout.koins = 0;
 		GUISettingss.lite = false;
@@ -26,8 +17,6 @@ public class AboutTests : Harness
 	public override void Dispose()
 	{
 		PayPalLibrary.PayPalAPICaller.Paid(null);
-		Environment.SetEnvironmentVariable("ISLANDRACER_WEB", null);
-		server.Stop();
 		base.Dispose();
 	}
 

@@ -1,6 +1,6 @@
-// Stand-in for the game's web servers (licence checks, payment switch), on 127.0.0.1 at the port
-// given on the command line. Plain and in memory. The licence server refuses every key: nothing it
-// says unlocks the game.
+// Stand-in for the game's web servers (licence checks, payment switch, lobby chat room, island
+// exchange), on 127.0.0.1 at the port given on the command line. Plain and in memory. The licence
+// server refuses every key: nothing it says unlocks the game.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -66,5 +66,4 @@ public partial class WebServer
 		return Lobby(path, file, fields, caller, query);
 	}
 
-	string Lobby(string path, string file, Dictionary<string, string> fields, string caller, string query) => null;
 }

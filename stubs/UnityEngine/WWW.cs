@@ -38,7 +38,7 @@ namespace UnityEngine
 			string baseUrl = Environment.GetEnvironmentVariable("ISLANDRACER_WEB");
 			if (string.IsNullOrEmpty(baseUrl)) return null;
 			var u = new Uri(url);
-			return baseUrl.TrimEnd('/') + u.PathAndQuery;
+			return baseUrl.TrimEnd('/') + (u.PathAndQuery + u.Fragment).Replace("#", "%23");
 		}
 
 		async Task Fetch(string url, WWWForm form)

@@ -602,7 +602,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
                 hidesome = true;
                 StartCoroutine(Gotoplay(1));
             }
-            if (invited == currentMsg && currentMsgHeader.Substring(0, 3) == protocol && lineMsg[1] == GUISettingss.Game[GUISettingss.selectionGame] && currentMsgHeader.IndexOf("invitation to " + username) > -1)
+            if (invited == currentMsg && currentMsgHeader.Substring(0, 3) == protocol && lineMsg[1] == GUISettingss.selectionGame.ToString() && currentMsgHeader.IndexOf("invitation to " + username) > -1)
             {
                 errorstring = "Simultaneous invitations. Please try again.";
                 invitedby = string.Empty;
@@ -625,7 +625,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
                 tempcountcourse = lineMsg[2];
                 msgstring = "You have been invited to race " + tempgame + " by " + currentMsg + ".\n\nDo you want to accept this invitation?";
             }
-            if (invited == currentMsg && currentMsgHeader.Substring(0, 3) == protocol && lineMsg[1] != GUISettingss.Game[GUISettingss.selectionGame] && currentMsgHeader.IndexOf("invitation to " + username) > -1)
+            if (invited == currentMsg && currentMsgHeader.Substring(0, 3) == protocol && lineMsg[1] != GUISettingss.selectionGame.ToString() && currentMsgHeader.IndexOf("invitation to " + username) > -1)
             {
                 errorstring = invited + " sent you an invitation to play a different game. Please try again.";
                 StartCoroutine(SendMsg(protocol + " " + " Invitation denied from " + username + " to " + currentMsg));
