@@ -191,6 +191,7 @@ public static partial class Levels
 		t.renderCam = cam.camera;
 		t.roadMaterialOrth.color = Color.black;
 		t.positionObject = Make("PositionObject", null).transform;
+		t.LookatTransform = Make("LookAt", null).transform;
 		t.splatBoundaries = new Transform[4];
 		for (int i = 0; i < 4; i++)
 		{

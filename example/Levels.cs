@@ -31,7 +31,7 @@ public static partial class Levels
 			if (f.GetValue(c) != null) continue;
 			if (f.FieldType == typeof(GUISkin)) f.SetValue(c, new GUISkin { name = f.Name });
 			else if (f.FieldType == typeof(GUIStyle)) f.SetValue(c, new GUIStyle(f.Name));
-			else if (f.FieldType == typeof(Texture2D)) f.SetValue(c, Blank(f.Name));
+			else if (f.FieldType == typeof(Texture2D) && !(c is track || c is roadMap || c is blur)) f.SetValue(c, Blank(f.Name));
 			else if (f.FieldType == typeof(Material)) f.SetValue(c, new Material { name = f.Name });
 			else if (f.FieldType == typeof(MovieTexture)) f.SetValue(c, new MovieTexture { name = f.Name, duration = 3 });
 		}

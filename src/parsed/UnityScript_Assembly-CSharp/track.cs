@@ -178,7 +178,7 @@ public partial class track  : MonoBehaviour
 	UnityScript.Lang.Array rightTiltingIntervalArray = new UnityScript.Lang.Array();
 	float tiltingLeftDistance;
 	float tiltingRightDistance;
-	Transform LookatTransform;
+	public Transform LookatTransform;
 	int oldSelectedNode = -1;
 	bool isSelected;
 	public Transform positionObject;

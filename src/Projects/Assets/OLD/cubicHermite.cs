@@ -312,7 +312,7 @@ public class cubicHermite : MonoBehaviour
         else
         {
             this.flyby = false;
-            ((track)this.GetComponent("track")).ResetCamAfterFlyby(true);
+            this.StartCoroutine(((track)this.GetComponent("track")).ResetCamAfterFlyby(true));
         }
         return null;
     }
@@ -421,14 +421,13 @@ public class cubicHermite : MonoBehaviour
                 lookpos.y = lookpos.y + track.camHeight;
                 Camera.main.transform.position = campos;
                 Camera.main.transform.LookAt(lookpos);
-                flag = true;
                 yield return null;
                 if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", RuntimeServices.InvokeBinaryOperator("op_Addition", t, RuntimeServices.InvokeBinaryOperator("op_Multiply", segmentTime, track.speed)), 1)) && n == ndArray.length - 3)
                 {
                     flag = true;
                 }
             }
-            ((track)this.GetComponent("track")).ResetCamAfterFlyby(true);
+            this.StartCoroutine(((track)this.GetComponent("track")).ResetCamAfterFlyby(true));
         }
     }
 
