@@ -59,7 +59,7 @@ public static partial class Levels
 	// A car model as the code expects it, art blank: Car on a body with four Wheels.
 	static GameObject CarModel(string name)
 	{
-		GameObject car = Make(name, null, typeof(Rigidbody), typeof(AudioSource), typeof(Car), typeof(CrashSound));
+		GameObject car = Make(name, null, typeof(Rigidbody), typeof(AudioSource), typeof(NetworkView), typeof(Car), typeof(CrashSound));
 		car.rigidbody.mass = 1200;
 		car.rigidbody.angularDrag = 0.5f;
 		Car c = car.GetComponent<Car>();
@@ -125,7 +125,7 @@ public static partial class Levels
 		{
 			float a = 2 * Mathf.PI * i / count;
 			GameObject wp = Make("WP" + i, waypoints);
-			wp.transform.position = new Vector3(1000 + radius * Mathf.Sin(a), 10, 1000 + radius * Mathf.Cos(a));
+			wp.transform.position = new Vector3(1000 + radius * Mathf.Sin(a), ground.GetComponent<Terrain>().terrainData.size.y * 0.05f, 1000 + radius * Mathf.Cos(a));
 		}
 		for (int y = 0; y < mask.height; y++)
 			for (int x = 0; x < mask.width; x++)
@@ -148,7 +148,7 @@ public static partial class Levels
 		GameObject area = Make("RoadArea", null, typeof(BoxCollider), typeof(AssignSplatMap));
 		area.GetComponent<BoxCollider>().isTrigger = true;
 		area.GetComponent<BoxCollider>().size = new Vector3(2000, 100, 2000);
-		area.transform.position = new Vector3(1000, 10, 1000);
+		area.transform.position = new Vector3(1000, 5, 1000);
 		area.GetComponent<AssignSplatMap>().splatMap = mask;
 	}
 

@@ -41,7 +41,9 @@ namespace UnityEngine
 				if (t.IsInstanceOfType(g)) found.Add(g);
 				foreach (Component c in g.components) if (t.IsInstanceOfType(c)) found.Add(c);
 			}
-			return found.ToArray();
+			var typed = (Object[])System.Array.CreateInstance(t, found.Count);
+			found.CopyTo(typed);
+			return typed;
 		}
 		public static Object FindObjectOfType(Type t) { Object[] a = FindObjectsOfType(t); return a.Length > 0 ? a[0] : null; }
 		internal Object CloneShallow() { var o = (Object)MemberwiseClone(); o.id = ++nextId; o.Cloned(); return o; }

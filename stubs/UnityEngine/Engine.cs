@@ -23,9 +23,11 @@ namespace UnityEngine
 		public static float time, levelLoadTime;
 
 		// Takes an object out of the scene, as a prefab that Instantiate copies into it.
+		internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 		public static T Prefab<T>(T o) where T : Object
 		{
 			GameObject g = o as GameObject ?? (o as Component).gameObject;
+			prefabs[g.name] = g;
 			foreach (Transform t in g.GetComponentsInChildren<Transform>()) { t.gameObject.prefab = true; objects.Remove(t.gameObject); }
 			return o;
 		}
@@ -50,6 +52,7 @@ namespace UnityEngine
 			objects.RemoveAll(g => !g);
 			coroutines.RemoveAll(c => !c.owner);
 			Application.loadedLevelName = name;
+			Network.LevelLoaded();
 			levelLoadTime = time;
 			Write("Level " + name);
 			if (!Levels.TryGetValue(name, out Action build)) { Write("Level '" + name + "' could not be loaded"); return; }
@@ -60,6 +63,7 @@ namespace UnityEngine
 
 		internal static void Added(Component c)
 		{
+			if (c is NetworkView view) Network.Added(view);
 			if (c is MonoBehaviour m)
 			{
 				pendingAwake.Add(m);
@@ -239,6 +243,7 @@ namespace UnityEngine
 				map[c] = cc;
 				if (cc is Transform t) { g.SetTransform(t); t.children = new List<Transform>(); t.SetParentLocal(parent); }
 				if (cc is Behaviour b) { b.awoken = b.started = false; }
+				if (cc is NetworkView nv) nv.id = null;
 				Added(cc);
 			}
 			foreach (Transform ch in src.transform.children) CopyTree(ch.gameObject, g.transform, map);

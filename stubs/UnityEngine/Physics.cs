@@ -134,6 +134,9 @@ namespace UnityEngine
 	public class MeshCollider : Collider
 	{
 		Mesh mesh;
+		Vector3[] cachedFrom, world;
+		Matrix4x4 cachedPose;
+		Vector3 low, high;
 		// Added beside a MeshFilter, it takes that mesh, as Unity does.
 		public Mesh sharedMesh { get => mesh ?? GetComponent<MeshFilter>()?.sharedMesh; set => mesh = value; }
 		public bool convex { get; set; }
@@ -142,8 +145,23 @@ namespace UnityEngine
 			dist = max; normal = Vector3.up;
 			if (sharedMesh == null) return false;
 			Vector3[] v = sharedMesh.vertices; int[] t = sharedMesh.triangles;
-			var w = new Vector3[v.Length];
-			for (int i = 0; i < v.Length; i++) w[i] = transform.TransformPoint(v[i]);
+			Matrix4x4 pose = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
+			if (v != cachedFrom || !pose.Equals(cachedPose))
+			{
+				cachedFrom = v; cachedPose = pose;
+				world = new Vector3[v.Length];
+				for (int i = 0; i < v.Length; i++) world[i] = transform.TransformPoint(v[i]);
+				low = high = world.Length > 0 ? world[0] : Vector3.zero;
+				foreach (Vector3 p in world)
+				{
+					low = new Vector3(Math.Min(low.x, p.x), Math.Min(low.y, p.y), Math.Min(low.z, p.z));
+					high = new Vector3(Math.Max(high.x, p.x), Math.Max(high.y, p.y), Math.Max(high.z, p.z));
+				}
+			}
+			Vector3[] w = world;
+			Vector3 end = o + d * max;
+			if (Math.Max(o.x, end.x) < low.x || Math.Min(o.x, end.x) > high.x || Math.Max(o.z, end.z) < low.z || Math.Min(o.z, end.z) > high.z || Math.Min(o.y, end.y) > high.y)
+				return false;
 			bool hit = false;
 			for (int i = 0; i + 2 < t.Length; i += 3)
 			{

@@ -18,7 +18,11 @@ public class CarSpawnPrefab : MonoBehaviour
 	public void Update()
 	{
 		if (carcreated)
+		{
+			if (GUISettingss.selectionMode == 2)
+				FindRemoteCar();
 			return;
+		}
 		Vector3 position = transform.position;
 		Quaternion rotation = transform.rotation;
 		ModifyTerrain island = (ModifyTerrain)FindObjectOfType(typeof(ModifyTerrain));
@@ -31,6 +35,8 @@ public class CarSpawnPrefab : MonoBehaviour
 			if (next)
 				rotation = Quaternion.LookRotation(new Vector3(next.transform.position.x - position.x, 0, next.transform.position.z - position.z));
 		}
+		if (GUISettingss.selectionMode == 2 && !GUIQuabetix.server)
+			position += rotation * new Vector3(sideOffset, 0, 0);
 		GameObject model = carModels[GUISettingss.selectCar];
 		GameObject car;
 		if (GUISettingss.selectionMode == 2)
@@ -52,5 +58,19 @@ public class CarSpawnPrefab : MonoBehaviour
 		Camera.main.GetComponent<CameraControl>().SetTarget(car.transform);
 		GUINavegation.loading = false;
 		carcreated = true;
+	}
+
+	// In Online mode the car that the other player owns is named CarRemote and follows its owner.
+	public void FindRemoteCar()
+	{
+		foreach (Car other in FindObjectsOfType(typeof(Car)))
+		{
+			if (other.name == "CarRemote" || !other.networkView || other.networkView.isMine)
+				continue;
+			other.name = "CarRemote";
+			other.SetEnableUserInput(false);
+			other.rigidbody.isKinematic = true;
+			GUIRadar.othercar = other.transform;
+		}
 	}
 }

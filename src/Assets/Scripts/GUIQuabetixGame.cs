@@ -10,6 +10,7 @@ public class GUIQuabetixGame : MonoBehaviour
 	{
 		if (GUINavegation.gamestate == "RESTARTONLINE" && GUISettingss.selectionMode == 2 && GUIQuabetix.loggedin) {
 			StartCoroutine (Beacon ());
+			GUINavegation.gamestate = "STARTEDONLINE";
 			if (GUINavegation.gamestate == "STARTEDONLINE")
 				return;
 		
