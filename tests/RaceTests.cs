@@ -46,6 +46,26 @@ public class RaceTests : Harness
 	}
 
 	[Fact]
+	public void CameraKeysChangeTheViewAndConesShrinkWhenHit()
+	{
+		Start(0);
+		Type("seconds 1", "key Camera");
+		Transform cam = Camera.main.transform;
+		Assert.Equal(GameObject.Find("Car/Camera2").transform.position, cam.position);
+		Type("key Camera");
+		Assert.Equal(GameObject.Find("Car/Camera3").transform.position, cam.position);
+		Input.Press("LookBack");
+		Type("frames 1");
+		Assert.Equal(GameObject.Find("Car/Cameraback").transform.position, cam.position);
+		Type("frames 1", "key MouseDriving");
+		Assert.True(GameObject.Find("Camera/DrivingWheel"));
+		GameObject cone = GameObject.Find("Props/Cones/Cone");
+		Car.transform.position = cone.transform.position + Vector3.up;
+		Type("frames 2");
+		Assert.True(cone.GetComponent<ConeShrinker>().shrinked);
+	}
+
+	[Fact]
 	public void CheckpointsCountOnlyInOrder()
 	{
 		Start(0);

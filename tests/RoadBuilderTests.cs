@@ -58,6 +58,13 @@ public class RoadBuilderTests : Harness
 		road.RecalculateSurrounding2(track.keyNodeArray[8], 0);
 		road.TestGeo(8);
 		Assert.True(track.keyNodeArray[8].rightSurroundingArray.length > 0);
+		var spike = new System.Collections.ArrayList { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 5, 2), new Vector3(0, 0, 3), new Vector3(0, 0, 4) };
+		road.CheckAngle(spike, 2);
+		Assert.True(((Vector3)spike[2]).y < 5);
+		var rightSide = new System.Collections.ArrayList { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 0, 2) };
+		var leftSide = new System.Collections.ArrayList { new Vector3(5, 0, 0), new Vector3(5, 0, 3), new Vector3(5, 0, 4) };
+		road.DistributeVertices(rightSide, leftSide, 1);
+		Assert.Equal(new Vector3(5, 0, 1), (Vector3)leftSide[1]);
 		Vector3 folded = road.OverLap(new Vector3(0, 0, 0), new Vector3(10, 0, 10), new Vector3(0, 0, 10), new Vector3(10, 0, 0));
 		Assert.Equal(new Vector3(10, 0, 5), folded);
 		Assert.Equal(new Vector3(20, 0, 20), road.OverLap(Vector3.zero, new Vector3(10, 0, 10), new Vector3(20, 0, 20), Vector3.one));

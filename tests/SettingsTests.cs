@@ -23,5 +23,11 @@ public class SettingsTests : Harness
 		Type("click Track");
 		Assert.Contains("Track On-Road Counterflow", Screen);
 		Assert.True(GUISettingss.countercourse);
+		Type("mouse CarRight", "mouse CarLeft", "mouse CarLeft");
+		Assert.Equal(GUISettingss.Car.Length - 1, GUISettingss.selectCar);
+		Type("mouse Color3");
+		Assert.Equal(3, GUISettingss.selectedColor);
+		Type("click");
+		Assert.Equal("Randomized On-Road", Application.loadedLevelName);
 	}
 }
