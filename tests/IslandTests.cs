@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -35,6 +36,9 @@ public class IslandTests : Harness
 		Assert.NotEmpty(data.treeInstances);
 		foreach (TreeInstance t in data.treeInstances)
 			Assert.True(mask.GetPixel((int)(t.position.x * mask.width), (int)(t.position.z * mask.height)).a < 0.1f);
+		int[,] grass = data.GetDetailLayer(0, 0, data.detailWidth, data.detailHeight, 0);
+		Assert.Equal(0, grass[(int)(wp.z / 2000 * data.detailHeight), (int)(wp.x / 2000 * data.detailWidth)]);
+		Assert.Contains(4, grass.Cast<int>());
 		Assert.True(File.Exists(first.GetPath()));
 		float[] xs = (float[])first.waypointx.Clone();
 		float[,] heights = data.GetHeights(0, 0, 513, 513);

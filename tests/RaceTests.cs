@@ -13,6 +13,7 @@ public class RaceTests : Harness
 		GUIAbout.unlocked = false;
 		GUIAbout.koins = 0;
 		CheckPointsControl.myposition = "1St";
+		GUINavegation.showchat = false;
 		Engine.LoadLevel("Tropical On-Road");
 		Type("frames 2");
 	}

@@ -25,7 +25,6 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) => Engine.Clone(original, null, null);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Engine.Clone(original, position, rotation);
 		public static void Destroy(Object o) { if (o) Engine.pendingDestroy.Add(o); }
-		public static void Destroy(Object o, float t) { if (o) Engine.DestroyLater(o, t); }
 		public static void DestroyImmediate(Object o) { if (o) Engine.DestroyNow(o); }
 		public static void DontDestroyOnLoad(Object o)
 		{
@@ -157,7 +156,6 @@ namespace UnityEngine
 			foreach (GameObject g in Engine.objects) if (g && g.active && g.tag == tag) list.Add(g);
 			return list.ToArray();
 		}
-		public static GameObject FindWithTag(string tag) { GameObject[] a = FindGameObjectsWithTag(tag); return a.Length > 0 ? a[0] : null; }
 	}
 
 	public class Component : Object
@@ -219,7 +217,6 @@ namespace UnityEngine
 			return new Vector3(v.x / localScale.x, v.y / localScale.y, v.z / localScale.z);
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 		public Vector3 position
 		{
 			get => par == null ? localPosition : par.TransformPoint(localPosition);
@@ -251,8 +248,6 @@ namespace UnityEngine
 		}
 		public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
 		public void LookAt(Transform target) => LookAt(target.position);
-		public void Rotate(float x, float y, float z) => localRotation = localRotation * Quaternion.Euler(x, y, z);
-		public void Translate(Vector3 d) => position += rotation * d;
 	}
 
 	public class Behaviour : Component
@@ -286,8 +281,6 @@ namespace UnityEngine
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine_Auto(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-		public void StopAllCoroutines() { foreach (Coroutine c in Engine.coroutines) if (c.owner == this) c.done = true; }
-		public void Invoke(string method, float time) => Engine.StartCoroutine(this, Engine.InvokeLater(this, method, time));
 		public static void print(object message) => Debug.Log(message);
 	}
 
@@ -304,7 +297,5 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) => Engine.Write(message == null ? "Null" : message.ToString());
-		public static void LogError(object message) => Log(message);
-		public static void LogWarning(object message) => Log(message);
 	}
 }

@@ -120,12 +120,6 @@ namespace UnityEngine
 			return c;
 		}
 
-		internal static IEnumerator InvokeLater(MonoBehaviour m, string method, float t)
-		{
-			yield return new WaitForSeconds(t);
-			Call(m, method);
-		}
-
 		static void Advance(Coroutine c)
 		{
 			while (!c.done)
@@ -190,8 +184,6 @@ namespace UnityEngine
 
 		public static void Run(float seconds) { for (int i = 0, n = (int)Math.Round(seconds / Step); i < n; i++) Frame(); }
 		internal static void RequestLevel(string name) => pendingLevel = name;
-
-		internal static void DestroyLater(Object o, float t) => DelayedObject.Schedule(o, t);
 
 		public static void DestroyNow(Object o)
 		{
@@ -267,17 +259,6 @@ namespace UnityEngine
 		}
 	}
 
-	internal class DelayedObject : MonoBehaviour
-	{
-		internal static void Schedule(Object o, float t)
-		{
-			var g = new GameObject("DestroyTimer");
-			var d = g.AddComponent<DelayedObject>();
-			d.StartCoroutine(d.Later(o, t));
-		}
-		IEnumerator Later(Object o, float t) { yield return new WaitForSeconds(t); Destroy(o); Destroy(gameObject); }
-	}
-
 	public static class Time
 	{
 		public static float time => Engine.time;
@@ -297,7 +278,6 @@ namespace UnityEngine
 		public static string dataPath => PlayerPrefs.Folder;
 		public static void LoadLevel(string name) => Engine.RequestLevel(name);
 		public static void OpenURL(string url) => Engine.Write("OpenURL " + url);
-		public static void Quit() => Engine.Write("Quit");
 	}
 
 	public static class Screen
@@ -357,7 +337,6 @@ namespace UnityEngine
 		public static string GetString(string key, string def) => Values.TryGetValue(key, out string v) ? v : def;
 		public static string GetString(string key) => GetString(key, "");
 		public static void SetString(string key, string value) => Set(key, value ?? "");
-		public static bool HasKey(string key) => Values.ContainsKey(key);
 	}
 
 	// Set by the host from typed input; *Down and *Up hold for one frame.
@@ -380,12 +359,9 @@ namespace UnityEngine
 		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
 		public static bool GetKey(string name) => held.Contains(name);
 		public static bool GetKeyDown(string name) => down.Contains(name);
-		public static bool GetKeyUp(string name) => up.Contains(name);
-		public static bool GetButton(string name) => held.Contains(name);
 		public static bool GetButtonDown(string name) => down.Contains(name);
 		public static bool GetButtonUp(string name) => up.Contains(name);
 		public static bool GetMouseButton(int b) => held.Contains("mouse " + b);
-		public static bool GetMouseButtonDown(int b) => down.Contains("mouse " + b);
 		public static bool GetMouseButtonUp(int b) => up.Contains("mouse " + b);
 	}
 }

@@ -23,12 +23,6 @@ namespace UnityEngine
 		public GUIStyle label { get; } = new GUIStyle("label");
 	}
 
-	public class GUIContent
-	{
-		public string text;
-		public GUIContent(string text) { this.text = text; }
-	}
-
 	public static class GUIUtility
 	{
 		public static void RotateAroundPivot(float angle, Vector2 pivot) { }
@@ -44,7 +38,7 @@ namespace UnityEngine
 		public static readonly Dictionary<int, string> Fields = new Dictionary<int, string>();
 		static int fieldCount;
 		static bool clicked;
-		static string focus, nextName;
+		static string nextName;
 
 		public static Matrix4x4 matrix { get; set; }
 		public static GUISkin skin { get; set; } = defaultSkin;
@@ -73,13 +67,9 @@ namespace UnityEngine
 		public static void Box(Rect r, string text) => Add("Box", text);
 		public static void Label(Rect r, string text) => Add("Label", text);
 		public static void Label(Rect r, string text, GUIStyle style) => Add("Label", text);
-		public static void Label(Rect r, Texture t) => Add("Image", t ? t.name : "");
 		public static void Label(Rect r, Texture t, GUIStyle style) => Add("Image", t ? t.name : "");
 		public static bool Button(Rect r, string text) { Add("Button", text); return Pressed(text); }
-		public static bool Button(Rect r, Texture t) { string n = t ? t.name : ""; Add("Button", n); return Pressed(n); }
 		public static void SetNextControlName(string name) => nextName = name;
-		public static void FocusControl(string name) => focus = name;
-		public static string GetNameOfFocusedControl() => focus ?? "";
 		static string Field(string kind, string text, bool hide)
 		{
 			fieldCount++;
@@ -89,8 +79,6 @@ namespace UnityEngine
 			return text;
 		}
 		public static string TextField(Rect r, string text) => Field("TextField", text, false);
-		public static string TextField(Rect r, string text, int max) => Field("TextField", text, false);
-		public static string TextArea(Rect r, string text) => Field("TextArea", text, false);
 		public static string PasswordField(Rect r, string text, char mask) => Field("PasswordField", text, true);
 		public static void DrawTexture(Rect r, Texture t) => Add("Image", t ? t.name : "");
 		public static void DrawTexture(Rect r, Texture t, ScaleMode m, bool alpha, float aspect) => Add("Image", t ? t.name : "");

@@ -29,8 +29,6 @@ namespace UnityEngine
 			else if (mode == ForceMode.Impulse) velocity += f / mass;
 			else velocity += f;
 		}
-		public void AddRelativeForce(Vector3 f) => AddForce(transform.TransformDirection(f));
-		public void AddTorque(Vector3 t) => torque += t;
 		public void AddForceAtPosition(Vector3 f, Vector3 p)
 		{
 			force += f;
@@ -139,7 +137,6 @@ namespace UnityEngine
 		Vector3 low, high;
 		// Added beside a MeshFilter, it takes that mesh, as Unity does.
 		public Mesh sharedMesh { get => mesh ?? GetComponent<MeshFilter>()?.sharedMesh; set => mesh = value; }
-		public bool convex { get; set; }
 		internal override bool Raycast(Vector3 o, Vector3 d, float max, out float dist, out Vector3 normal)
 		{
 			dist = max; normal = Vector3.up;
