@@ -63,15 +63,10 @@ public static class Program
 		GameObject g = GameObject.Find(name);
 		if (!g) { Engine.Write("No object " + name); return; }
 		Input.Press("mouse 0");
-		foreach (string m in new[] { "OnMouseEnter", "OnMouseOver", "OnMouseDown" }) Send(g, m);
+		foreach (string m in new[] { "OnMouseEnter", "OnMouseOver", "OnMouseDown" }) g.SendMessage(m, SendMessageOptions.DontRequireReceiver);
 		Engine.Frame();
-		foreach (string m in new[] { "OnMouseUp", "OnMouseUpAsButton", "OnMouseExit" }) Send(g, m);
+		foreach (string m in new[] { "OnMouseUp", "OnMouseUpAsButton", "OnMouseExit" }) g.SendMessage(m, SendMessageOptions.DontRequireReceiver);
 		Engine.Frame();
-	}
-
-	static void Send(GameObject g, string message)
-	{
-		foreach (MonoBehaviour m in g.GetComponentsInChildren<MonoBehaviour>()) if (m.gameObject == g) Engine.Call(m, message);
 	}
 
 	static void Where(string name)

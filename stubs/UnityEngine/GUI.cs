@@ -37,7 +37,6 @@ namespace UnityEngine
 		public static string Click;
 		public static readonly Dictionary<int, string> Fields = new Dictionary<int, string>();
 		static int fieldCount;
-		static bool clicked;
 		static string nextName;
 
 		public static Matrix4x4 matrix { get; set; }
@@ -46,11 +45,11 @@ namespace UnityEngine
 
 		internal static void Reset() { Click = null; Fields.Clear(); LastPass = new List<string>(); lines.Clear(); }
 		internal static void ResetState() { enabled = true; skin = defaultSkin; }
-		internal static void BeginPass() { lines = new List<string>(); fieldCount = 0; clicked = false; }
+		internal static void BeginPass() { lines = new List<string>(); fieldCount = 0; }
 		internal static void EndPass()
 		{
 			LastPass = lines;
-			if (clicked || Click != null) Click = null;
+			Click = null;
 		}
 
 		static string Show(string s) => "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
@@ -58,8 +57,8 @@ namespace UnityEngine
 			lines.Add(kind + " " + Show(text) + (value == null ? "" : " = " + value) + (enabled ? "" : " (disabled)"));
 		static bool Pressed(string text)
 		{
-			if (!enabled || clicked || Click == null || Click != (text ?? "")) return false;
-			clicked = true;
+			if (!enabled || Click == null || Click != (text ?? "")) return false;
+			Click = null;
 			return true;
 		}
 
