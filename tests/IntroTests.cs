@@ -4,13 +4,16 @@ using Xunit;
 public class IntroTests : Harness
 {
 	[Fact]
-	public void IntroReadsTheKeyCodeAndOpensSettings()
+	public void IntroReadsTheKeyCodeAndChoicesAndOpensSettings()
 	{
 		PlayerPrefs.SetString("KeyCode", "stored");
+		PlayerPrefs.SetInt("Game", 1);
+		PlayerPrefs.SetInt("Car", 4);
 		Engine.LoadLevel("Intro");
 		Type("seconds 1");
 		Assert.Equal("Intro", Application.loadedLevelName);
 		Assert.Equal("stored", PlayIntroSound.thecode);
+		Assert.Equal(4, GUISettingss.selectCar);
 		Type("seconds 2");
 		Assert.Equal("Settings", Application.loadedLevelName);
 	}

@@ -1,6 +1,7 @@
 using UnityEngine;
 
-// The intro of the direct-download build: plays the intro sound, then opens Settings.
+// The intro of the direct-download build: plays the intro sound and reads the saved choices back,
+// then opens Settings or the last level.
 public class PlayIntroSound : MonoBehaviour
 {
 	[System.NonSerialized]
@@ -18,12 +19,20 @@ public class PlayIntroSound : MonoBehaviour
 	public virtual void Start()
 	{
 		thecode = PlayerPrefs.GetString("KeyCode", string.Empty);
+		dw.RestoreChoices();
+		GUISettingss.volumeFX = PlayerPrefs.GetFloat("VolumeFX", 1f);
+		GUISettingss.shootline = PlayerPrefs.GetFloat("ShootLine", 0.5f);
 		audio.Play();
 	}
 
 	public virtual void Update()
 	{
 		if (!audio.isPlaying)
-			Application.LoadLevel("Settings");
+		{
+			if (GUISettingss.showsettings)
+				Application.LoadLevel("Settings");
+			else
+				Application.LoadLevel(GUISettingss.Game[GUISettingss.selectionGame]);
+		}
 	}
 }

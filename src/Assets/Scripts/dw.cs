@@ -26,8 +26,6 @@ public class dw : MonoBehaviour
 
 	public virtual IEnumerator InitializeGame()
 	{
-		int data;
-
 		while (Screen.width == 0 || Screen.height==0) 
 			yield return null;
 
@@ -41,6 +39,28 @@ public class dw : MonoBehaviour
 				carrumble.Play();
 		}			
 		
+		RestoreChoices();
+
+		GUISettingss.lite = lite;
+
+
+
+		yield return new WaitForSeconds(1f);
+		GUIAbout.unlocked = !lite;
+
+
+		
+		allchecks = true;
+	}
+
+
+
+
+	// The saved choices, read back by both intros.
+	public static void RestoreChoices()
+	{
+		int data;
+
 		GUISettingss.selectionGame = PlayerPrefs.GetInt("Game", 3);
 		GUISettingss.selectionMode = PlayerPrefs.GetInt("Mode");
 		if (GUISettingss.selectionMode ==2) 
@@ -73,21 +93,7 @@ public class dw : MonoBehaviour
 			data =0;
 
 		GUISettingss.selectTrack = ((GUISettingss.selectionGame % 2) * 2) + data;
-
-		GUISettingss.lite = lite;
-
-
-
-		yield return new WaitForSeconds(1f);
-		GUIAbout.unlocked = !lite;
-
-
-		
-		allchecks = true;
 	}
-
-
-
 
 	// Update is called once per frame
 	public virtual void Update()
