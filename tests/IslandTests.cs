@@ -56,7 +56,7 @@ public class IslandTests : Harness
 	{
 		ModifyTerrain m = Build();
 		string path = m.GetPath();
-		File.WriteAllText(path, Zipper.ZipString("1 2 x\n3 4\n5 6 "));
+		File.WriteAllText(path, File.ReadAllText(path).Substring(0, 1001));
 		GUISettingss.newisland = false;
 		Build();
 		Type("frames 2");

@@ -17,10 +17,16 @@ public class Zipper
 		return Convert.ToBase64String(packed.ToArray());
 	}
 
+	// Empty for text that is not Base64 of GZip data: the caller's own check then cancels the import.
 	public static string UnzipString(string packed)
 	{
-		using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(packed)), CompressionMode.Decompress))
-		using (var reader = new StreamReader(zip, Encoding.UTF8))
-			return reader.ReadToEnd();
+		try
+		{
+			using (var zip = new GZipStream(new MemoryStream(Convert.FromBase64String(packed)), CompressionMode.Decompress))
+			using (var reader = new StreamReader(zip, Encoding.UTF8))
+				return reader.ReadToEnd();
+		}
+		catch (FormatException) { return string.Empty; }
+		catch (InvalidDataException) { return string.Empty; }
 	}
 }
