@@ -36,8 +36,8 @@ public static class Program
 				break;
 			case "key": Input.Press(rest); Engine.Frame(); Engine.Frame(); break;
 			case "hold":
-				string[] h = rest.Split(' ');
-				Input.SetAxis(h[0], float.Parse(h[1], CultureInfo.InvariantCulture));
+				int at = rest.LastIndexOf(' ');
+				Input.SetAxis(rest.Substring(0, at), float.Parse(rest.Substring(at + 1), CultureInfo.InvariantCulture));
 				break;
 			case "mouse": Mouse(rest); break;
 			case "where": Where(rest); break;

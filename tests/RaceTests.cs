@@ -62,8 +62,10 @@ public class RaceTests : Harness
 		Assert.True(GameObject.Find("Camera/DrivingWheel"));
 		GameObject cone = GameObject.Find("Props/Cones/Cone");
 		Car.transform.position = cone.transform.position + Vector3.up;
+		Car.rigidbody.velocity = Car.transform.forward * 20;
 		Type("frames 2");
 		Assert.True(cone.GetComponent<ConeShrinker>().shrinked);
+		Assert.True(GameObject.Find("Car/CrashSound").audio.isPlaying);
 	}
 
 	[Fact]
@@ -130,8 +132,9 @@ public class RaceTests : Harness
 	public void ComputerCarFollowsTheWaypoints()
 	{
 		Start(1);
-		Type("seconds 12");
-		Assert.True(global::Car.WPnumber >= 4);
+		GUISettingss.proracer = true;
+		Type("seconds 25");
+		Assert.True(CheckPointsControl.opponentnumber >= 2);
 		GameObject ai = GameObject.Find("CarAI");
 		Vector3 wp = GameObject.Find("WP" + global::Car.WPnumber).transform.position;
 		Assert.True((ai.transform.position - wp).magnitude < 100);

@@ -343,10 +343,16 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>(), queue = new HashSet<string>(), release = new HashSet<string>();
+		static readonly HashSet<string> held = new HashSet<string>(), down = new HashSet<string>(), up = new HashSet<string>(), queue = new HashSet<string>(), release = new HashSet<string>(), hold = new HashSet<string>();
 		public static Vector3 mousePosition { get; set; }
-		internal static void Reset() { axes.Clear(); held.Clear(); down.Clear(); up.Clear(); queue.Clear(); release.Clear(); }
-		public static void SetAxis(string name, float value) => axes[name] = value;
+		internal static void Reset() { axes.Clear(); held.Clear(); down.Clear(); up.Clear(); queue.Clear(); release.Clear(); hold.Clear(); }
+		// A button and its axis are one input: a non-zero axis holds the button of that name, zero releases it.
+		public static void SetAxis(string name, float value)
+		{
+			axes[name] = value;
+			if (value != 0) hold.Add(name);
+			else { hold.Remove(name); if (held.Contains(name)) release.Add(name); }
+		}
 		public static void Press(string name) => queue.Add(name);
 		internal static void BeginFrame()
 		{
@@ -355,6 +361,8 @@ namespace UnityEngine
 			release.Clear();
 			foreach (string k in queue) { held.Add(k); down.Add(k); release.Add(k); }
 			queue.Clear();
+			foreach (string k in hold) if (held.Add(k)) down.Add(k);
+			hold.Clear();
 		}
 		public static float GetAxis(string name) => axes.TryGetValue(name, out float v) ? v : 0;
 		public static bool GetKey(string name) => held.Contains(name);

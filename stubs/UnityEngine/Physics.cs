@@ -296,6 +296,8 @@ namespace UnityEngine
 							Send(mine.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = rv, gameObject = other.gameObject, collider = other, contacts = contact });
 							Send(other.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = rv, gameObject = mine.gameObject, collider = mine, contacts = contact });
 							if (mine.gameObject != b.gameObject) Send(b.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = rv, gameObject = other.gameObject, collider = other, contacts = contact });
+							Rigidbody ob = other.attachedRigidbody;
+							if (ob != null && other.gameObject != ob.gameObject) Send(ob.gameObject, "OnCollisionEnter", new Collision { relativeVelocity = rv, gameObject = mine.gameObject, collider = mine, contacts = contact });
 						}
 					}
 				}

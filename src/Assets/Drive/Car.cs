@@ -208,7 +208,7 @@ public class Car : MonoBehaviour
 				
 				if (CheckPointsControl.thedistance >raceline)
 				{
-					safeinput = Mathf.Clamp(50/CheckPointsControl.thedistance, 0.7f,1.0f);
+					safeinput = Mathf.Clamp(raceline/CheckPointsControl.thedistance, 0.7f,1.0f);
 				}
 			}
 

@@ -81,7 +81,7 @@ public class Wheel : MonoBehaviour
 			body.AddForceAtPosition(forward * accel * share, transform.position);
 			car.AddForceOnMotor(-accel * car.motorMass * Time.fixedDeltaTime);
 		}
-		float sideLimit = (Mathf.Abs(sideSpeed) > car.sidewaysSlipVelocity ? sidewaysSlipFriction : car.sidewaysSlipForce) * 0.2f * grip;
+		float sideLimit = (Mathf.Abs(sideSpeed) > car.sidewaysSlipVelocity ? sidewaysSlipFriction : car.sidewaysSlipForce) * 0.6f * grip;
 		float sideAccel = Mathf.Clamp(-sideSpeed * (sidewaysFriction * car.sidewaysStiffnessFactor * 0.1f + car.sidewaysDamp), -sideLimit, sideLimit);
 		body.AddForceAtPosition(side * sideAccel * share, transform.position);
 
