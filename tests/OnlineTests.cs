@@ -14,7 +14,6 @@ public class OnlineTests : Harness
 	public OnlineTests()
 	{
 		StartServer();
-		GUIAbout.unlocked = false;
 		GUISettingss.selectionMode = 0;
 		GUISettingss.selectionGame = 2;
 		GUISettingss.selectIsland = 1;
@@ -98,6 +97,19 @@ public class OnlineTests : Harness
 		Rival("003 2 False invitation to " + Me + " withpublicip 127.0.0.1 andlocalip 127.0.0.1 natstatus D");
 		Type("seconds 3");
 		Assert.Contains("003 Different protocols from " + Me + " to Rival", Rival());
+	}
+
+	[Fact]
+	public void StopGameOfOneSideEndsTheGameOnTheOther()
+	{
+		GUIQuabetix.opponent = "Rival";
+		Rival("Stop Game from Rival to " + Me);
+		Type("seconds 2");
+		Assert.Equal("Game terminated by Rival", GUIQuabetix.errorstring);
+		GUIQuabetix.opponent = "Rival";
+		GUINavegation.StopGame();
+		Type("seconds 1");
+		Assert.Contains("Stop Game from " + Me + " to Rival", Rival());
 	}
 
 	[Fact]

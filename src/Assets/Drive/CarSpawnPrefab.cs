@@ -13,16 +13,20 @@ public class CarSpawnPrefab : MonoBehaviour
 	public void Awake()
 	{
 		carcreated = false;
+		Wheel.splatMap = null;
+	}
+
+	// Before each physics step, so that the other player's copy is CarRemote when it first meets a trigger.
+	public void FixedUpdate()
+	{
+		if (carcreated && GUISettingss.selectionMode == 2)
+			FindRemoteCar();
 	}
 
 	public void Update()
 	{
 		if (carcreated)
-		{
-			if (GUISettingss.selectionMode == 2)
-				FindRemoteCar();
 			return;
-		}
 		Vector3 position = transform.position;
 		Quaternion rotation = transform.rotation;
 		ModifyTerrain island = (ModifyTerrain)FindObjectOfType(typeof(ModifyTerrain));

@@ -22,7 +22,6 @@ public class Wheel : MonoBehaviour
 
 	public void Start()
 	{
-		splatMap = null;
 		forwardFriction = car.forwardFrictionRoad;
 		sidewaysFriction = car.sidewaysFrictionRoad;
 		sidewaysSlipFriction = car.sidewaysSlipFrictionRoad;

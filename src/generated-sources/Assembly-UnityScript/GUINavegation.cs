@@ -396,7 +396,7 @@ public class GUINavegation : MonoBehaviour
     }
     public static void StopGame()
     {
-        GUIQuabetix.instance.SendMsg("Stop Game from " + GUIQuabetix.username + " to " + GUIQuabetix.opponent);
+        GUIQuabetix.instance.StartCoroutine(GUIQuabetix.instance.SendMsg("Stop Game from " + GUIQuabetix.username + " to " + GUIQuabetix.opponent));
         Debug.Log("STOPGAME");
         messagenabler = false;
         gologout = true;

@@ -628,14 +628,14 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
             if (invited == currentMsg && currentMsgHeader.Substring(0, 3) == protocol && lineMsg[1] != GUISettingss.selectionGame.ToString() && currentMsgHeader.IndexOf("invitation to " + username) > -1)
             {
                 errorstring = invited + " sent you an invitation to play a different game. Please try again.";
-                StartCoroutine(SendMsg(protocol + " " + " Invitation denied from " + username + " to " + currentMsg));
+                StartCoroutine(SendMsg(protocol + " Invitation denied from " + username + " to " + currentMsg));
                 invited = string.Empty;
                 StartCoroutine(FadeMessage());
             }
             if ((invited != currentMsg && invited != string.Empty) || (invitedby != currentMsg && invitedby != string.Empty))
             {
                 if (currentMsgHeader.Substring(0, 3) == protocol && currentMsgHeader.IndexOf("invitation to " + username) > -1)
-                    StartCoroutine(SendMsg(protocol + " " + " Invitation denied from " + username + " to " + currentMsg));
+                    StartCoroutine(SendMsg(protocol + " Invitation denied from " + username + " to " + currentMsg));
             }
             if (currentMsgHeader.Substring(0, 3) != protocol && currentMsgHeader.IndexOf("invitation to " + username) > -1)
             {
