@@ -7,7 +7,6 @@ public class AboutTests : Harness
 	public AboutTests()
 	{
 		StartServer();
-		GUIAbout.unlocked = false;
 		GUIAbout.koins = 0;
 		GUISettingss.lite = false;
 		Engine.LoadLevel("About");

@@ -10,7 +10,6 @@ public class RaceTests : Harness
 		GUISettingss.countercourse = countercourse;
 		GUISettingss.proracer = false;
 		GUISettingss.selectCar = 1;
-		GUIAbout.unlocked = false;
 		GUIAbout.koins = 0;
 		CheckPointsControl.myposition = "1St";
 		GUINavegation.showchat = false;
@@ -20,11 +19,11 @@ public class RaceTests : Harness
 
 	static GameObject Car => GameObject.Find("Car");
 
-	void DriveThrough(string checkpoint)
+	void DriveThrough(string checkpoint, string car = "Car")
 	{
-		Car.transform.position = GameObject.Find(checkpoint).transform.position;
+		GameObject.Find(car).transform.position = GameObject.Find(checkpoint).transform.position;
 		Type("frames 2");
-		Car.transform.position += Vector3.up * 100;
+		GameObject.Find(car).transform.position += Vector3.up * 100;
 		Type("frames 2");
 	}
 
@@ -93,19 +92,18 @@ public class RaceTests : Harness
 
 	[Theory]
 	[InlineData(0, "Professional\nRacer")]
-	[InlineData(90, "Intermediate\nRacer")]
-	[InlineData(121, "Amateur\nRacer")]
+	[InlineData(30, "Intermediate\nRacer")]
+	[InlineData(61, "Amateur\nRacer")]
 	public void FinishRankFollowsTheLapTime(float seconds, string rank)
 	{
-		GUIAbout.unlocked = true;
 		Start(0);
-		GUIAbout.unlocked = true;
+		Levels.timer.lowertime = 20;
+		Levels.timer.uppertime = 60;
 		DriveThrough("CP0");
 		Type("seconds " + seconds);
 		foreach (string cp in new[] { "CP1", "CP2", "CP3", "CP4", "CP5" }) DriveThrough(cp);
 		Assert.Equal(rank, Levels.timer.finishtext.text);
 		Assert.Equal(0f, GUICounter.accelcontrol);
-		GUIAbout.unlocked = false;
 	}
 
 	[Fact]
@@ -115,14 +113,7 @@ public class RaceTests : Harness
 		Assert.True(GameObject.Find("CarAI"));
 		DriveThrough("CP0");
 		Assert.Equal("1St", CheckPointsControl.myposition);
-		GameObject ai = GameObject.Find("CarAI");
-		foreach (string cp in new[] { "CP0", "CP1", "CP2" })
-		{
-			ai.transform.position = GameObject.Find(cp).transform.position;
-			Type("frames 2");
-			ai.transform.position += Vector3.up * 100;
-			Type("frames 2");
-		}
+		foreach (string cp in new[] { "CP0", "CP1", "CP2" }) DriveThrough(cp, "CarAI");
 		Assert.Equal(3, CheckPointsControl.opponentnumber);
 		Assert.Equal("2nd", CheckPointsControl.myposition);
 		Assert.StartsWith("2nd Place", GameObject.Find("GUIPosition").guiText.text);

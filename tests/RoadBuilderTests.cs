@@ -81,8 +81,7 @@ public class RoadBuilderTests : Harness
 		Type("frames 3");
 		Assert.NotEqual(built, data.GetHeights(0, 0, 513, 513));
 		road.Restore();
-		float[,] restored = data.GetHeights(0, 0, 513, 513);
-		Assert.Equal(0f, restored[0, 0]);
+		Assert.Equal(built, data.GetHeights(0, 0, 513, 513));
 	}
 
 	[Fact]

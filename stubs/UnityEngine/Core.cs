@@ -59,7 +59,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public string tag { get; set; } = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name, params Type[] types)
 		{
 			this.name = name;
@@ -119,7 +118,6 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string method) => SendMessage(method, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string method, object value) => SendMessage(method, value, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string method, SendMessageOptions options) => SendMessage(method, null, options);
 		public void SendMessage(string method, object value, SendMessageOptions options)
@@ -143,7 +141,7 @@ namespace UnityEngine
 					if (g.transform.parent == null && g.name == first)
 					{
 						Transform t = path == first ? g.transform : g.transform.Find(path.Substring(first.Length + 1));
-						if (t) return t.gameObject;
+						if (t && t.gameObject.active) return t.gameObject;
 					}
 				}
 				else if (g.name == name) return g;
@@ -164,19 +162,13 @@ namespace UnityEngine
 		public GameObject gameObject => go;
 		public Transform transform => go?.transform;
 		public override string name { get => go != null ? go.name : ""; set { if (go != null) go.name = value; } }
-		public string tag { get => go.tag; set => go.tag = value; }
 		public Renderer renderer => go.renderer;
 		public AudioSource audio => go.audio;
-		public Camera camera => go.camera;
 		public Rigidbody rigidbody => go.rigidbody;
-		public Collider collider => go.collider;
 		public NetworkView networkView => go.networkView;
 		public GUIText guiText => go.guiText;
 		public Component GetComponent(string type) => go.GetComponent(type);
-		public Component GetComponent(Type type) => go.GetComponent(type);
 		public T GetComponent<T>() where T : Component => go.GetComponent<T>();
-		public void SendMessage(string method, object value) => go.SendMessage(method, value);
-		public void SendMessage(string method, SendMessageOptions o) => go.SendMessage(method, o);
 	}
 
 	public class Transform : Component, IEnumerable
@@ -228,9 +220,7 @@ namespace UnityEngine
 			set => localRotation = par == null ? value : Quaternion.Inverse(par.rotation) * value;
 		}
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
-		public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value.x, value.y, value.z); }
 		public Vector3 forward => rotation * Vector3.forward;
-		public Vector3 right => rotation * Vector3.right;
 		public Vector3 up => rotation * Vector3.up;
 		public Vector3 lossyScale => par == null ? localScale : Vector3.Scale(par.lossyScale, localScale);
 
@@ -247,7 +237,6 @@ namespace UnityEngine
 			return t;
 		}
 		public void LookAt(Vector3 target) => rotation = Quaternion.LookRotation(target - position);
-		public void LookAt(Transform target) => LookAt(target.position);
 	}
 
 	public class Behaviour : Component

@@ -266,10 +266,9 @@ namespace UnityEngine
 		public static float fixedDeltaTime => Engine.Step;
 		public static float timeScale { get; set; } = 1;
 		public static float timeSinceLevelLoad => Engine.time - Engine.levelLoadTime;
-		public static int frameCount => Engine.FrameCount;
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, WindowsEditor, LinuxPlayer }
+	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, OSXDashboardPlayer, WindowsWebPlayer, LinuxPlayer }
 
 	public static class Application
 	{
@@ -335,7 +334,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float def) => Values.TryGetValue(key, out string v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : def;
 		public static void SetFloat(string key, float value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		public static string GetString(string key, string def) => Values.TryGetValue(key, out string v) ? v : def;
-		public static string GetString(string key) => GetString(key, "");
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 	}
 

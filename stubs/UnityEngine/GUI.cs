@@ -6,14 +6,13 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum ScaleMode { StretchToFill, ScaleAndCrop, ScaleToFit }
+	public enum TextAnchor { UpperLeft, UpperCenter }
+	public enum ScaleMode { StretchToFill }
 
 	public class GUIStyle
 	{
 		public TextAnchor alignment { get; set; }
 		public string name = "";
-		public GUIStyle() { }
 		public GUIStyle(string name) { this.name = name; }
 		public static implicit operator GUIStyle(string name) => new GUIStyle(name);
 	}
@@ -37,7 +36,6 @@ namespace UnityEngine
 		public static string Click;
 		public static readonly Dictionary<int, string> Fields = new Dictionary<int, string>();
 		static int fieldCount;
-		static string nextName;
 
 		public static Matrix4x4 matrix { get; set; }
 		public static GUISkin skin { get; set; } = defaultSkin;
@@ -68,11 +66,10 @@ namespace UnityEngine
 		public static void Label(Rect r, string text, GUIStyle style) => Add("Label", text);
 		public static void Label(Rect r, Texture t, GUIStyle style) => Add("Image", t ? t.name : "");
 		public static bool Button(Rect r, string text) { Add("Button", text); return Pressed(text); }
-		public static void SetNextControlName(string name) => nextName = name;
+		public static void SetNextControlName(string name) { }
 		static string Field(string kind, string text, bool hide)
 		{
 			fieldCount++;
-			nextName = null;
 			if (enabled && Fields.TryGetValue(fieldCount, out string typed)) { Fields.Remove(fieldCount); text = typed; }
 			Add(kind + " " + fieldCount, "", hide ? new string('*', (text ?? "").Length) : Show(text));
 			return text;
@@ -107,8 +104,5 @@ namespace UnityEngine
 	public class GUIText : Behaviour
 	{
 		public string text { get; set; } = "";
-		public Material material { get; set; } = new Material();
-		public Color color { get; set; } = Color.white;
-		public int fontSize { get; set; }
 	}
 }

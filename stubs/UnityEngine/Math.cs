@@ -144,7 +144,6 @@ namespace UnityEngine
 		public const float Rad2Deg = 180f / PI;
 		public const float Deg2Rad = PI / 180f;
 		public static float Abs(float f) => Math.Abs(f);
-		public static int Abs(int f) => Math.Abs(f);
 		public static float Clamp01(float f) => Clamp(f, 0, 1);
 		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 		public static float LerpAngle(float a, float b, float t)
@@ -168,7 +167,7 @@ namespace UnityEngine
 
 	public static class Random
 	{
-		// Seeded by the host (Engine.Seed) so that a run can be repeated.
+		// Seeded through `seed` (as the tests do) so that a run can be repeated.
 		public static System.Random rng = new System.Random();
 		public static int seed { set => rng = new System.Random(value); }
 		public static float Range(float min, float max) => min + (float)rng.NextDouble() * (max - min);

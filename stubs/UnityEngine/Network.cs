@@ -16,9 +16,9 @@ using System.Threading;
 
 namespace UnityEngine
 {
-	public enum RPCMode { Server, Others, OthersBuffered, All, AllBuffered }
+	public enum RPCMode { Others, AllBuffered }
 	public enum NetworkConnectionError { NoError = 0, ConnectionFailed = 15, CreateSocketOrThreadFailure = -1 }
-	public enum NetworkPeerType { Disconnected, Server, Client, Connecting }
+	public enum NetworkPeerType { Disconnected, Server, Client }
 	public enum ConnectionTesterStatus
 	{
 		Error = -2, Undetermined = -1, PublicIPIsConnectable = 2, PublicIPPortBlocked = 3, PublicIPNoServerStarted = 4,
@@ -30,7 +30,6 @@ namespace UnityEngine
 		public string ipAddress => "127.0.0.1";
 		public int port => Network.port;
 		public string guid => "guid" + Network.port;
-		public override string ToString() => Network.isServer ? "0" : "1";
 	}
 
 	public class NetworkView : Behaviour
@@ -41,10 +40,9 @@ namespace UnityEngine
 		public bool isMine => !remote;
 		public void RPC(string name, RPCMode mode, params object[] args)
 		{
-			if (mode == RPCMode.All || mode == RPCMode.AllBuffered || (mode == RPCMode.Server && !Network.isClient)) Invoke(name, args);
-			if (mode == RPCMode.Server && !Network.isClient) return;
+			if (mode == RPCMode.AllBuffered) Invoke(name, args);
 			string line = Network.Line("RPC", new[] { id, name }.Concat(args.Select(Network.Encode)));
-			if (mode == RPCMode.AllBuffered || mode == RPCMode.OthersBuffered) Network.buffer.Add(line);
+			if (mode == RPCMode.AllBuffered) Network.buffer.Add(line);
 			Network.Send(line);
 		}
 		internal void Invoke(string name, object[] args)

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-
 	public class Rigidbody : Component
 	{
 		public float mass { get; set; } = 1;
@@ -21,14 +19,6 @@ namespace UnityEngine
 		internal Vector3 force, torque;
 
 		public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-		public void AddForce(Vector3 f) => AddForce(f, ForceMode.Force);
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			if (mode == ForceMode.Force) force += f;
-			else if (mode == ForceMode.Acceleration) force += f * mass;
-			else if (mode == ForceMode.Impulse) velocity += f / mass;
-			else velocity += f;
-		}
 		public void AddForceAtPosition(Vector3 f, Vector3 p)
 		{
 			force += f;
@@ -215,7 +205,6 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform => collider?.transform;
 	}
 
 	public struct ContactPoint
@@ -230,7 +219,6 @@ namespace UnityEngine
 		public GameObject gameObject { get; set; }
 		public Collider collider { get; set; }
 		public ContactPoint[] contacts { get; set; }
-		public Transform transform => gameObject.transform;
 	}
 
 	public static class Physics
@@ -264,8 +252,6 @@ namespace UnityEngine
 			}
 			return found;
 		}
-		public static bool Raycast(Ray ray, out RaycastHit hit, float distance) => Raycast(ray.origin, ray.direction, out hit, distance, -1);
-		public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray.origin, ray.direction, out hit, float.MaxValue, -1);
 
 		internal static void Simulate(float dt)
 		{

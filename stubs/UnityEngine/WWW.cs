@@ -22,7 +22,6 @@ namespace UnityEngine
 		public string url { get; }
 		public string error { get; private set; }
 		public string text { get; private set; } = "";
-		public bool isDone => task.IsCompleted;
 		// The frame waits for an answer, so a run does not depend on how fast this machine is.
 		internal bool Wait() { task.Wait(); return true; }
 
