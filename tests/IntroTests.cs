@@ -7,7 +7,6 @@ public class IntroTests : Harness
 	public void IntroReadsTheKeyCodeAndChoicesAndOpensSettings()
 	{
 		PlayerPrefs.SetString("KeyCode", "stored");
-		PlayerPrefs.SetInt("Game", 1);
 		PlayerPrefs.SetInt("Car", 4);
 		Engine.LoadLevel("Intro");
 		Type("seconds 1");

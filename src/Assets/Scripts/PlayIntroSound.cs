@@ -20,6 +20,8 @@ public class PlayIntroSound : MonoBehaviour
 	{
 		thecode = PlayerPrefs.GetString("KeyCode", string.Empty);
 		dw.RestoreChoices();
+		if (PlayerPrefs.GetInt("Game", -1) < 0)
+			GUISettingss.showsettings = true; // nothing saved yet: a first start shows Settings
 		GUISettingss.volumeFX = PlayerPrefs.GetFloat("VolumeFX", 1f);
 		GUISettingss.shootline = PlayerPrefs.GetFloat("ShootLine", 0.5f);
 		audio.Play();
