@@ -18,6 +18,7 @@ public abstract class Harness : IDisposable
 		Engine.Out = output;
 		Engine.Reset();
 		GUIAbout.macappstore = false;
+		GUINavegation.loading = false;
 		Levels.Register(false);
 	}
 
