@@ -30,11 +30,6 @@ public class PlayIntroSound : MonoBehaviour
 	public virtual void Update()
 	{
 		if (!audio.isPlaying)
-		{
-			if (GUISettingss.showsettings)
-				Application.LoadLevel("Settings");
-			else
-				Application.LoadLevel(GUISettingss.Game[GUISettingss.selectionGame]);
-		}
+			dw.OpenChosenLevel();
 	}
 }

@@ -100,11 +100,17 @@ public class dw : MonoBehaviour
 	{
 		if (!MyVideoTexture.isPlaying && !audio.isPlaying && allchecks)
 		{
-			if (GUISettingss.showsettings)	
-				Application.LoadLevel("Settings");
-			else
-				Application.LoadLevel(GUISettingss.Game[GUISettingss.selectionGame]);
+			OpenChosenLevel();
 		}
+	}
+
+	// Settings, or the level of the restored choices; both intros end here.
+	public static void OpenChosenLevel()
+	{
+		if (GUISettingss.showsettings)	
+			Application.LoadLevel("Settings");
+		else
+			Application.LoadLevel(GUISettingss.Game[GUISettingss.selectionGame]);
 	}
 
 	public virtual void OnGUI() 
