@@ -13,7 +13,8 @@ public static class Program
 		Engine.LoadLevel("Intro");
 		string line;
 		while ((line = Console.ReadLine()) != null)
-			if (!Run(line)) return;
+			try { if (!Run(line)) return; }
+			catch (FormatException) { Engine.Write("Not a number: " + line); }
 		Run("quit");
 	}
 
@@ -37,6 +38,7 @@ public static class Program
 			case "key": Input.Press(rest); Engine.Frame(); Engine.Frame(); break;
 			case "hold":
 				int at = rest.LastIndexOf(' ');
+				if (at < 0) { Engine.Write("Usage: hold AXIS VALUE"); break; }
 				Input.SetAxis(rest.Substring(0, at), float.Parse(rest.Substring(at + 1), CultureInfo.InvariantCulture));
 				break;
 			case "mouse": Mouse(rest); break;

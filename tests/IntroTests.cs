@@ -8,6 +8,7 @@ public class IntroTests : Harness
 	{
 		PlayerPrefs.SetString("KeyCode", "stored");
 		PlayerPrefs.SetInt("Car", 4);
+		PlayerPrefs.SetString("Password", "secret");
 		Engine.LoadLevel("Intro");
 		Type("seconds 1");
 		Assert.Equal("Intro", Application.loadedLevelName);
@@ -15,6 +16,8 @@ public class IntroTests : Harness
 		Assert.Equal(4, GUISettingss.selectCar);
 		Type("seconds 2");
 		Assert.Equal("Settings", Application.loadedLevelName);
+		Type("quit");
+		Assert.Equal("", PlayerPrefs.GetString("Password", ""));
 	}
 
 	[Fact]

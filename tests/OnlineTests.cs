@@ -85,7 +85,7 @@ public class OnlineTests : Harness
 		Type("click Invite");
 		Assert.Equal("Please invite another player", GUIQuabetix.errorstring);
 		GUIQuabetix.selectfriend = Array.IndexOf(GUIQuabetix.friendslist, "Rival");
-		Type("click Invite", "seconds 1");
+		Type("click Invite", "seconds 3");
 		Assert.Contains("004 2 False invitation to Rival", Rival());
 		Rival("004 Invitation denied from Rival to " + Me);
 		Type("seconds 3");

@@ -120,6 +120,15 @@ public class RaceTests : Harness
 	}
 
 	[Fact]
+	public void OnlineRaceEndsWhenTheOpponentFinishesFirst()
+	{
+		Start(2);
+		CheckPointsControl.opponentnumber = 6;
+		Type("seconds 11");
+		Assert.True(GUINavegation.finished);
+	}
+
+	[Fact]
 	public void ComputerCarFollowsTheWaypoints()
 	{
 		Start(1);

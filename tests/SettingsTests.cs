@@ -27,6 +27,9 @@ public class SettingsTests : Harness
 		Assert.Equal(GUISettingss.Car.Length - 1, GUISettingss.selectCar);
 		Type("mouse Color3");
 		Assert.Equal(3, GUISettingss.selectedColor);
+		GUINavegation.gamestate = "FINISHED";
+		Type("click Match");
+		Assert.Equal("RESTART", GUINavegation.gamestate);
 		Type("click");
 		Assert.Equal("Randomized On-Road", Application.loadedLevelName);
 	}

@@ -22,7 +22,7 @@ public class GUIQuabetixGame : MonoBehaviour
 	{
 		while(GUIQuabetix.loggedin == true)
 		{
-			StartCoroutine(Beam());
+			yield return StartCoroutine(Beam());
 			yield return new WaitForSeconds(2f);
 		}
 	
@@ -155,7 +155,7 @@ public class GUIQuabetixGame : MonoBehaviour
 	public virtual IEnumerator Logout()
 	{
 		
-		WWW hs_out = new WWW(GUIQuabetix.servername + "login.php?blab_name=" + GUIQuabetix.username);
+		WWW hs_out = new WWW(GUIQuabetix.servername + "login.php?blab_name=" + System.Uri.EscapeDataString(GUIQuabetix.username));
 		yield return hs_out;
 		if (string.IsNullOrEmpty(hs_out.error) != true) print("Error: " + hs_out.error);
 		

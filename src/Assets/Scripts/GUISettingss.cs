@@ -419,11 +419,11 @@ public class GUISettingss : MonoBehaviour
 		{
 			GUI.enabled = true;
 		}
-		prevMode = selectionMode;
 		if (selectionMode != 2 && selectionMode != prevMode)
 		{
 			GUINavegation.gamestate = "RESTART";
 		}
+		prevMode = selectionMode;
 		GUI.skin = skinrest;
 		if (!object.Equals(PlayIntroSound.publmayorversion, PlayIntroSound.mayorversion) && !GUIAbout.macappstore)
 		{

@@ -147,7 +147,7 @@ public class GUITimer : MonoBehaviour
 		{
 			if (!onefinished)
 			{
-				if (CheckPointsControl.opponentnumber <= lastCP)
+				if (CheckPointsControl.currentnumber <= lastCP)
 				{
 					if (CheckPointsControl.myposition == "1St")
 					{

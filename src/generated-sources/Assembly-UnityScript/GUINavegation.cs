@@ -434,7 +434,7 @@ public class GUINavegation : MonoBehaviour
         PlayerPrefs.SetInt("Car", GUISettingss.selectCar);
         PlayerPrefs.SetFloat("ShootLine", GUISettingss.shootline);
         PlayerPrefs.SetString("Username", GUIQuabetix.username);
-        PlayerPrefs.SetString("Password", GUIQuabetix.password);
+        PlayerPrefs.SetString("Password", string.Empty);
         PlayerPrefs.SetInt("ShowSettings", (!GUISettingss.showsettings) ? 0 : 1);
         PlayerPrefs.SetInt("Music", (!GUISettingss.music) ? 0 : 1);
         PlayerPrefs.SetInt("Randomizer", (!GUISettingss.newisland) ? 0 : 1);

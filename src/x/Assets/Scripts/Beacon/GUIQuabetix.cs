@@ -169,7 +169,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
             UnityEngine.WWWForm loginform = new UnityEngine.WWWForm();
             loginform.AddField("req_username", username);
             loginform.AddField("req_password", password);
-            UnityEngine.WWW login = new UnityEngine.WWW("http://www.racing-lobby.example/forum/GameLogin.php", loginform);
+            UnityEngine.WWW login = new UnityEngine.WWW("https://www.racing-lobby.example/forum/GameLogin.php", loginform);
             errorstring = "Connecting. Please wait...";
             yield return login;
             if (!string.IsNullOrEmpty(login.error))
@@ -200,6 +200,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
             if (!string.IsNullOrEmpty(loginn.error))
             {
                 errorstring = "Error: " + loginn.error;
+                GUISettingss.disabled = false;
                 loggedin = false;
                 StartCoroutine(FadeMessage());
                 yield break;
@@ -273,7 +274,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         }
         else
         {
-            UnityEngine.WWW hs_get = new UnityEngine.WWW(servername + "blab.php?blab_name=" + status + username);
+            UnityEngine.WWW hs_get = new UnityEngine.WWW(servername + "blab.php?blab_name=" + System.Uri.EscapeDataString(status + username));
             yield return hs_get;
             if (!string.IsNullOrEmpty(hs_get.error))
             {
@@ -466,6 +467,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
                 UnityEngine.Debug.Log("Remote direct conection");
                 UnityEngine.Network.Connect(hostip, serverPort);
             }
+            initTime = UnityEngine.Time.time;
             while (!connectedtoserver)
             {
                 yield return null;
@@ -486,7 +488,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
     {
         while (loggedin && UnityEngine.Application.loadedLevelName == "Settings")
         {
-                StartCoroutine(Beam()); 
+                yield return StartCoroutine(Beam()); 
                 yield return new UnityEngine.WaitForSeconds((float)2);
 
         }
