@@ -6,7 +6,7 @@ public class AssignSplatMap : MonoBehaviour
 	
 	public void OnTriggerEnter (Collider other) 
 	{
-		if(other.gameObject.transform.parent.parent.name == "Car")
+		if(other.gameObject.transform.parent && other.gameObject.transform.parent.parent && other.gameObject.transform.parent.parent.name == "Car")
 			Wheel.splatMap = splatMap;
 	}
 	

@@ -103,7 +103,7 @@ public class CameraControl : MonoBehaviour
 			else
 				distance = Mathf.Lerp(distance, 5.0f, rotationDamping*Time.deltaTime);
 
-			var currentAngle = Quaternion.LookRotation(target.rigidbody.velocity).eulerAngles.y;
+			var currentAngle = Quaternion.LookRotation(target.rigidbody.velocity == Vector3.zero ? target.forward : target.rigidbody.velocity).eulerAngles.y;
 			currentAngle += (Input.GetAxis("Steering")*turnFromInput);
 
 			var wantedHeight = target.position.y + height;

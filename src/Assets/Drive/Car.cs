@@ -319,7 +319,7 @@ public class Car : MonoBehaviour
 		enginesoundbass.pitch= 1+ Mathf.Abs(motorSpeed/100);
 		if (!AIDriven && !scriptWheelFL.collision && !scriptWheelFR.collision && !scriptWheelBL.collision && !scriptWheelBR.collision)
 		UnderwaterEffects.carflying=true;
-		else
+		else if (!AIDriven)
 		UnderwaterEffects.carflying = false;
 	}
 

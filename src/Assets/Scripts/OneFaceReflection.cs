@@ -83,7 +83,7 @@ public class OneFaceReflection : MonoBehaviour
 	public virtual void OnDisable()
 	{
 		DestroyImmediate (tbox);
-		DestroyImmediate (cam);
+		if (cam) DestroyImmediate (cam.gameObject);
 		DestroyImmediate (rtex);
 	}
 
