@@ -302,11 +302,14 @@ public partial class track : MonoBehaviour
         for (int index = 0; index < tPointsDone.length; index++)
         {
             point = ((tPoint)tPointsDone[index]);
-            if ((point.x == x && point.z == z && !(point.dist >= dist)))
+            if ((point.x == x && point.z == z))
             {
                 found = true;
-                point.dist = dist;
-                tPointsDone[index] = point;
+                if (!(point.dist >= dist))
+                {
+                    point.dist = dist;
+                    tPointsDone[index] = point;
+                }
                 break;
             }
         }
@@ -330,11 +333,14 @@ public partial class track : MonoBehaviour
         for (int index = 0; index < tPointsPathDone.length; index++)
         {
             point = ((tPoint)tPointsPathDone[index]);
-            if ((point.x == x && point.z == z && !(point.dist >= dist)))
+            if ((point.x == x && point.z == z))
             {
                 found = true;
-                point.dist = dist;
-                tPointsPathDone[index] = point;
+                if (!(point.dist >= dist))
+                {
+                    point.dist = dist;
+                    tPointsPathDone[index] = point;
+                }
                 break;
             }
         }

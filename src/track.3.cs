@@ -92,7 +92,7 @@ public partial class track : MonoBehaviour {
             pos = (interS / dL);
             lerpDir = (((Vector3)(lvertices[(el + 1)])) - ((Vector3)(lvertices[(el - 1)])));
             lerpDir.Normalize();
-            lvertices[el] = (((Vector3)(lvertices[(el - 1)])) + (lerpDir * (dL * pos)));
+            lvertices[el] = (((Vector3)(lvertices[(el - 1)])) + (lerpDir * (dR * pos)));
         }
         else
         {
@@ -100,7 +100,7 @@ public partial class track : MonoBehaviour {
             pos = (interS / dR);
             lerpDir = (((Vector3)(rvertices[(el + 1)])) - ((Vector3)(rvertices[(el - 1)])));
             lerpDir.Normalize();
-            rvertices[el] = (((Vector3)(rvertices[(el - 1)])) + (lerpDir * (dR * pos)));
+            rvertices[el] = (((Vector3)(rvertices[(el - 1)])) + (lerpDir * (dL * pos)));
         }
     }
     public virtual ArrayList CheckAngle(ArrayList mvertices, int el)
@@ -145,13 +145,13 @@ public partial class track : MonoBehaviour {
             intersD = Vector3.Distance(((Vector3) (mvertices[(el - 1)])), ((Vector3) (mvertices[(el)])));
             var relativeD = (intersD / alL);
             Vector3 vertex = (Vector3)mvertices[el];
-            vertex.y = ((relativeD * ((((Vector3)mvertices[(el - 1)]).y) - (((Vector3)mvertices[(el + 1)]).y))) + (((Vector3)mvertices[(el + 2)]).y));
+            vertex.y = ((relativeD * ((((Vector3)mvertices[(el + 1)]).y) - (((Vector3)mvertices[(el - 1)]).y))) + (((Vector3)mvertices[(el - 1)]).y));
             mvertices[el] = vertex;
         }
         return mvertices;
     }
     public virtual void InnerPathHeightCheck() => MeshUpdate();
-    public virtual void LineIntersection(Vector3 a1, Vector3 b1, Vector3 c1, Vector3 d1)
+    public virtual Vector2 LineIntersection(Vector3 a1, Vector3 b1, Vector3 c1, Vector3 d1)
     {
         Vector2 a = new Vector2(a1.x, a1.z);
         Vector2 b = new Vector2(b1.x, b1.z);
@@ -173,6 +173,7 @@ public partial class track : MonoBehaviour {
         s = new Vector2();
         s.x = (a.x + (ba.x * iuB));
         s.y = (a.y + (ba.y * iuB));
+        return s;
     }
     public virtual float Perp(Vector2 va, Vector2 vb) => ((va.x * vb.y) - (va.y * vb.x));
     public virtual void UpdateGeometry(int num, Array arr)

@@ -240,7 +240,7 @@ public partial class track : UnityEngine.MonoBehaviour
         else if (Boo.Lang.Runtime.RuntimeServices.ToBool(Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_GreaterThan", keyNodeArray.length, Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", end, 1))))
         {
             lv = Boo.Lang.Runtime.RuntimeServices.GetSlice(keyNodeArray[end + 1], "rightRoadArray", new System.Object[] { Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Subtraction", UnityScript.Lang.UnityRuntimeServices.GetProperty(UnityScript.Lang.UnityRuntimeServices.GetProperty(keyNodeArray[end + 1], "rightRoadArray"), "length"), 1) });
-            Boo.Lang.Runtime.RuntimeServices.SetProperty(lv, "y", Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", UnityScript.Lang.UnityRuntimeServices.GetProperty(lv, "y"), UnityScript.Lang.UnityRuntimeServices.GetProperty(keyNodeArray[keyNodeArray.length - 1], "rightTilting")));
+            Boo.Lang.Runtime.RuntimeServices.SetProperty(lv, "y", Boo.Lang.Runtime.RuntimeServices.InvokeBinaryOperator("op_Addition", UnityScript.Lang.UnityRuntimeServices.GetProperty(lv, "y"), UnityScript.Lang.UnityRuntimeServices.GetProperty(keyNodeArray[keyNodeArray.length - 1], "rightTiltingChange")));
             Boo.Lang.Runtime.RuntimeServices.SetProperty(keyNodeArray[end + 1], "rightTiltingChange", 0);
             adjPoints.Add(lv);
         }

@@ -33,6 +33,7 @@ public class RoadBuilderTests : Harness
 	}
 
 	Vector3 LeftEdge(int node) => (Vector3)track.keyNodeArray[node].leftRoadArray[track.keyNodeArray[node].leftRoadArray.length - 1];
+	Vector3 RightEdge(int node) => (Vector3)track.keyNodeArray[node].rightRoadArray[track.keyNodeArray[node].rightRoadArray.length - 1];
 
 	float Heights(int node)
 	{
@@ -54,17 +55,23 @@ public class RoadBuilderTests : Harness
 		track.keyNodeArray[6].leftTiltingChange = 4;
 		road.HandleNodeParams(track.keyNodeArray[6], new Array(), 0, 1);
 		Assert.True(Heights(6) + Heights(7) > flat + 1);
+		float tilted = RightEdge(22).y + 4, last = RightEdge(23).y;
+		track.keyNodeArray[23].rightTilting = 10;
+		track.keyNodeArray[22].rightTiltingChange = 4;
+		road.HandleNodeParams(track.keyNodeArray[22], new Array(), 0, 0);
+		Assert.InRange(RightEdge(22).y, tilted - 0.5f, tilted + 0.5f);
+		Assert.InRange(RightEdge(23).y, last - 0.5f, last + 0.5f);
 		road.RightIndent2(7, 9);
 		road.RecalculateSurrounding2(track.keyNodeArray[8], 0);
 		road.TestGeo(8);
 		Assert.True(track.keyNodeArray[8].rightSurroundingArray.length > 0);
-		var spike = new System.Collections.ArrayList { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 5, 2), new Vector3(0, 0, 3), new Vector3(0, 0, 4) };
+		var spike = new System.Collections.ArrayList { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 5, 2), new Vector3(0, 0, 3), new Vector3(0, 3, 4) };
 		road.CheckAngle(spike, 2);
-		Assert.True(((Vector3)spike[2]).y < 5);
+		Assert.Equal(0f, ((Vector3)spike[2]).y);
 		var rightSide = new System.Collections.ArrayList { Vector3.zero, new Vector3(0, 0, 1), new Vector3(0, 0, 2) };
 		var leftSide = new System.Collections.ArrayList { new Vector3(5, 0, 0), new Vector3(5, 0, 3), new Vector3(5, 0, 4) };
 		road.DistributeVertices(rightSide, leftSide, 1);
-		Assert.Equal(new Vector3(5, 0, 1), (Vector3)leftSide[1]);
+		Assert.Equal(new Vector3(5, 0, 2), (Vector3)leftSide[1]);
 		Vector3 folded = road.OverLap(new Vector3(0, 0, 0), new Vector3(10, 0, 10), new Vector3(0, 0, 10), new Vector3(10, 0, 0));
 		Assert.Equal(new Vector3(10, 0, 5), folded);
 		Assert.Equal(new Vector3(20, 0, 20), road.OverLap(Vector3.zero, new Vector3(10, 0, 10), new Vector3(20, 0, 20), Vector3.one));

@@ -20,7 +20,7 @@ public partial class track : MonoBehaviour
             return distanceToGround;
         }
         else {
-            return position.y;
+            return position.y - 10;
         }
     }
 
@@ -60,11 +60,11 @@ public partial class track : MonoBehaviour
                     if (keyNodeArray[i].renderFlag || keyNodeArray[i].distHeightsFlag) {
                         bool draw = true;
                         if (keyNodeArray[i].distHeightsFlag) {
-                            if (keyNodeArray[i - 1].renderFlag && j == keyNodeArray[i].rightRoadArray.length - 1) {
+                            if (i > 0 && keyNodeArray[i - 1].renderFlag && j == keyNodeArray[i].rightRoadArray.length - 1) {
                                 draw = false;
                             }
 
-                            if (keyNodeArray[i + 1].renderFlag && j == 0)
+                            if (i + 1 < keyNodeArray.length && keyNodeArray[i + 1].renderFlag && j == 0)
                                 draw = false;
                         }
 

@@ -166,7 +166,7 @@ public partial class track : MonoBehaviour {
 					if(ta == 0)
 						bridgeLength = System.Convert.ToSingle(Vector3.Distance(((KeyNode)keyNodeArray[i-1]).position, (Vector3)((KeyNode)keyNodeArray[i]).pointsArray[ta]));
 					else
-						bridgeLength =System.Convert.ToSingle(bridgeLength + Vector3.Distance((Vector3)((KeyNode)keyNodeArray[i]).pointsArray[ta], (Vector3)((KeyNode)keyNodeArray[i]).pointsArray[ta+1]));
+						bridgeLength =System.Convert.ToSingle(bridgeLength + Vector3.Distance((Vector3)((KeyNode)keyNodeArray[i]).pointsArray[ta-1], (Vector3)((KeyNode)keyNodeArray[i]).pointsArray[ta]));
 					
 					d.Push(bridgeLength);
 				}
@@ -201,7 +201,7 @@ public partial class track : MonoBehaviour {
 	// init all Keynodes, but only if set to new setup step. After this, changes will be separately 
 	public virtual void InitRoadParams() {
 		// initialize all nodes with new params, one some params were changed
-		if(keyNodeArray.length > 1) {
+		if(keyNodeArray.length > 2) {
 			bool checkLeftTilting = false;
 			bool checkRightTilting = false;
 			bool checkLeftIndent = false;

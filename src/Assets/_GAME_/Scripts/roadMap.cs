@@ -245,11 +245,13 @@ public class roadMap : MonoBehaviour
 		{
 			tex = Instantiate(Terrain.activeTerrain.gameObject.GetComponent<er3dSplatmap>().splatmap) as Texture2D;
 		}
+		if (tex == null)
+			return;
 		
 		
 		for (int x=0;x<tex.width;x++)
 		{
-		   for (int y=0;y<tex.width;y++)
+		   for (int y=0;y<tex.height;y++)
 		   {
 			  Color c = tex.GetPixel(x,y);
 			  c.a=1;
@@ -279,7 +281,7 @@ public class roadMap : MonoBehaviour
 			splatmap.Resize(importedSplatmap.width,importedSplatmap.height);
 			for (int x=0;x<importedSplatmap.width;x++)
 			{
-				   for (int y=0;y<importedSplatmap.width;y++)
+				   for (int y=0;y<importedSplatmap.height;y++)
 				   {
 					  Color c = importedSplatmap.GetPixel(x,y);
 					  c.a=1-c.r-c.g-c.b;

@@ -172,7 +172,7 @@ public class blur : MonoBehaviour
         {
             for (int j = 0; j < size; j++)
             {
-                if (iPos - startInt + i + 1 >= 0 && jPos - startInt + j + 1 >= 0 && iPos - startInt + i < tex.width && jPos - startInt + j < tex.height)
+                if (iPos - startInt + i >= 0 && jPos - startInt + j >= 0 && iPos - startInt + i < tex.width && jPos - startInt + j < tex.height)
                 {
                     int iNow = iPos - startInt + i;
                     int jNow = jPos - startInt + j;
@@ -284,7 +284,7 @@ public class blur : MonoBehaviour
         {
             for (int j = 0; j < size; j++)
             {
-                if (iPos - startInt + i + 1 >= 0 && jPos - startInt + j + 1 >= 0 && iPos - startInt + i < tex.width && jPos - startInt + j < tex.height)
+                if (iPos - startInt + i >= 0 && jPos - startInt + j >= 0 && iPos - startInt + i < tex.width && jPos - startInt + j < tex.height)
                 {
                     pixelColor.a = alphaArray[alphaKount];
                     int iNow = iPos - startInt + i;

@@ -114,9 +114,9 @@ public class cubicHermite : MonoBehaviour
                     tr.Add(n.position);
                 }
             }
-            if (counter > 1 && doReset != false)
+            if (counter > 0 && doReset != false)
             {
-                this.totalDistance += Vector3.Distance((Vector3)tr[counter - 2], (Vector3)tr[counter - 1]);
+                this.totalDistance += Vector3.Distance((Vector3)tr[counter - 1], (Vector3)tr[counter]);
             }
             else
             {
@@ -172,7 +172,7 @@ public class cubicHermite : MonoBehaviour
                 }
             }
         }
-        for (int i = 49; i >= 0; --i)
+        for (int i = 0; i <= 49; ++i)
         {
             if (i < 49)
             {
