@@ -51,10 +51,6 @@ public partial class ModifyTerrain : MonoBehaviour {
 	
 	private Zipper zipper;
 	
-	public ModifyTerrain() {
-		tf = 6.2831855f / (numberofrays - 1);
-	}
-	
 	//INITIALIZATION
 	public void Start () {
 		splatready = false;
