@@ -27,6 +27,9 @@ public class IslandTests : Harness
 		Assert.True(ModifyTerrain.islandcreated);
 		for (int i = 0; i <= first.numberofrays + 1; i++) Assert.True(GameObject.Find("WP" + i));
 		for (int i = 0; i <= 5; i++) Assert.True(GameObject.Find("CP" + i));
+		int last = first.numberofrays - 1;
+		Assert.Equal(first.waypointx[0], first.waypointx[last], 2);
+		Assert.Equal(first.waypointy[0], first.waypointy[last], 2);
 		Assert.NotNull(GameObject.Find("road").GetComponent<MeshCollider>().sharedMesh);
 		Texture2D mask = ModifyTerrain.widesplatmap;
 		Vector3 wp = GameObject.Find("WP100").transform.position;

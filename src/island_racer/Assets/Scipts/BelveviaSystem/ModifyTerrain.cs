@@ -249,21 +249,21 @@ public partial class ModifyTerrain : MonoBehaviour {
 		int per2 = 4*UnityEngine.Random.Range(2,4);
 		//(second)
 		for(m = (int)(1+numberofrays*0.25f); m < numberofrays*0.5f;m++){
-				bx[m] = bx[m] + mul2*Mathf.Cos(per2*m*tf);
+				bx[m] = bx[m] + mul*Mathf.Cos(per2*m*tf);
 		}
 		
 		float mul3 = UnityEngine.Random.Range(20.0f,80.0f);
 		int per3 = 4*UnityEngine.Random.Range(2,4);
 		//(third)
 		for(m = (int)(1+numberofrays*0.5f); m < numberofrays*0.75f;m++){
-				bx[m] = bx[m] + mul3*Mathf.Cos(per3*m*tf);
+				bx[m] = bx[m] + mul*Mathf.Cos(per3*m*tf);
 		}
 		
 		float mul4 = UnityEngine.Random.Range(20.0f,80.0f);
 		int per4 = 4*UnityEngine.Random.Range(2,4);
 		//(last)
 		for(m = (int)(1+numberofrays*0.75f); m < numberofrays;m++){
-				bx[m] = bx[m] + mul4*Mathf.Cos(per4*m*tf);
+				bx[m] = bx[m] + mul*Mathf.Cos(per4*m*tf);
 		}
 		
 		bx[numberofrays] = bx[1];
