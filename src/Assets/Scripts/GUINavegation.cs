@@ -446,7 +446,7 @@ public class GUINavegation : MonoBehaviour
         {
             if (System.IO.File.Exists("IslandRacer.app/Contents/Data.zip"))
             {
-                result = Shell.shell("unzip", "-od IslandRacer.app/Contents IslandRacer.app/Contents/Data.zip");
+                result = Builtins.shell("unzip", "-od IslandRacer.app/Contents IslandRacer.app/Contents/Data.zip");
                 System.IO.File.Delete("IslandRacer.app/Contents/Data.zip");
             }
         }
@@ -482,7 +482,7 @@ public class GUINavegation : MonoBehaviour
                 streamWriter.WriteLine("objTarget.CopyHere objSource, intOptions");
                 streamWriter.WriteLine("oUnzipFSO.DeleteFolder(extractTemp)");
                 streamWriter.Close();
-                result = Shell.shell("cscript.exe", "Data/Update.vbs");
+                result = Builtins.shell("cscript.exe", "Data/Update.vbs");
                 System.IO.File.Delete(dataPath + "/Data.zip");
                 System.IO.File.Delete(dataPath + "/Update.vbs");
             }
