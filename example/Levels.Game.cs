@@ -48,9 +48,9 @@ public static partial class Levels
 			cone.transform.position = (start + ahead) * 0.5f + new Vector3(4 + 2 * i, 0.5f, 0);
 			cone.transform.localScale = new Vector3(0.3f, 1, 0.3f);
 		}
-		GameObject water = Make("Water", null, typeof(MeshRenderer), typeof(k));
-		water.GetComponent<k>().mymaterials = new Material[GUISettingss.Game.Length];
-		for (int i = 0; i < GUISettingss.Game.Length; i++) water.GetComponent<k>().mymaterials[i] = new Material { name = "water" + i };
+		GameObject water = Make("Water", null, typeof(MeshRenderer), typeof(GameMaterial));
+		water.GetComponent<GameMaterial>().mymaterials = new Material[GUISettingss.Game.Length];
+		for (int i = 0; i < GUISettingss.Game.Length; i++) water.GetComponent<GameMaterial>().mymaterials[i] = new Material { name = "water" + i };
 		AlternateObjects lights = Make("Beacon", null, typeof(AlternateObjects)).GetComponent<AlternateObjects>();
 		lights.objectDefault = Make("BeaconOn", lights.transform, typeof(Light));
 		lights.alternateObject = Make("BeaconOff", lights.transform, typeof(Light));

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class k : MonoBehaviour 
+public class GameMaterial : MonoBehaviour 
 {
 	public Material[] mymaterials;
 	
