@@ -30,34 +30,34 @@ public class GUICounter : MonoBehaviour
         {
             if (!GUIQuabetix.server)
             {
-                yield return new WaitForSeconds(((float)(1)));
+                yield return new WaitForSeconds(1);
                 StartCoroutine_Auto(ApplyGlobalCounter("3"));
                 networkView.RPC("ApplyGlobalCounter", RPCMode.Others, new object[] { "3" });
-                yield return new WaitForSeconds(((float)(1)));
+                yield return new WaitForSeconds(1);
                 StartCoroutine_Auto(ApplyGlobalCounter("2"));
                 networkView.RPC("ApplyGlobalCounter", RPCMode.Others, new object[] { "2" });
-                yield return new WaitForSeconds(((float)(1)));
+                yield return new WaitForSeconds(1);
                 StartCoroutine_Auto(ApplyGlobalCounter("1"));
                 networkView.RPC("ApplyGlobalCounter", RPCMode.Others, new object[] { "1" });
-                yield return new WaitForSeconds(((float)(1)));
+                yield return new WaitForSeconds(1);
                 StartCoroutine_Auto(ApplyGlobalCounter("GO"));
                 networkView.RPC("ApplyGlobalCounter", RPCMode.Others, new object[] { "GO" });
                 accelcontrol = 1f;
-                yield return new WaitForSeconds(((float)(1)));
+                yield return new WaitForSeconds(1);
                 guiText.text = string.Empty;
             }
         }
         else
         {
             guiText.text = "3";
-            yield return new WaitForSeconds(((float)(1)));
+            yield return new WaitForSeconds(1);
             guiText.text = "2";
-            yield return new WaitForSeconds(((float)(1)));
+            yield return new WaitForSeconds(1);
             guiText.text = "1";
-            yield return new WaitForSeconds(((float)(1)));
+            yield return new WaitForSeconds(1);
             guiText.text = "GO";
             accelcontrol = 1f;
-            yield return new WaitForSeconds(((float)(1)));
+            yield return new WaitForSeconds(1);
             guiText.text = string.Empty;
         }
     }
@@ -76,7 +76,7 @@ public class GUICounter : MonoBehaviour
         if (str == "GO")
         {
             accelcontrol = 1f;
-            yield return new WaitForSeconds(((float)(1)));
+            yield return new WaitForSeconds(1);
             guiText.text = string.Empty;
         }
     }

@@ -58,7 +58,7 @@ public class GUINavegation : MonoBehaviour
         gologout = false;
         loadgame = false;
         chatLog = string.Empty;
-        chatwindowRect = new Rect((float)(Screen.width / 2 - 100), (float)(Screen.height / 2 - 150), (float)200, (float)300);
+        chatwindowRect = new Rect(Screen.width / 2 - 100, Screen.height / 2 - 150, 200, 300);
         messagenabler = true;
         finished = false;
         winner = string.Empty;
@@ -111,7 +111,7 @@ public class GUINavegation : MonoBehaviour
         if (loadgame)
         {
             loadgame = false;
-            if ((bool)finishtext)
+            if (finishtext)
             {
                 finishtext.text = string.Empty;
             }
@@ -141,14 +141,14 @@ public class GUINavegation : MonoBehaviour
         if (loading)
         {
             GUI.skin = skinalone;
-            GUI.Label(new Rect((float)(maxwidth - 100), (float)(maxheight - 50), (float)80, (float)30), "Loading...");
+            GUI.Label(new Rect(maxwidth - 100, maxheight - 50, 80, 30), "Loading...");
         }
         else
         {
             if (GUISettingss.disabled && gamestate == "STARTEDONLINE")
             {
                 GUI.skin = skinleft;
-                if (GUI.Button(new Rect((float)(maxwidth / 2 - 120), (float)(0), (float)120, (float)60), "Chat"))
+                if (GUI.Button(new Rect(maxwidth / 2 - 120, 0, 120, 60), "Chat"))
                 {
                     showchat = !showchat;
                 }
@@ -158,7 +158,7 @@ public class GUINavegation : MonoBehaviour
                     chatwindowRect = GUI.Window(0, chatwindowRect, new GUI.WindowFunction(ChatWindow), "Chat");
                 }
                 GUI.skin = skinright;
-                if (GUI.Button(new Rect((float)(maxwidth / 2), (float)(0), (float)120, (float)60), "Logout"))
+                if (GUI.Button(new Rect(maxwidth / 2, 0, 120, 60), "Logout"))
                 {
                     StopGame();
                 }
@@ -170,9 +170,9 @@ public class GUINavegation : MonoBehaviour
                     GUI.enabled = false;
                 }
                 GUI.skin = skinleft;
-                if (RuntimeServices.ToBool(UnityRuntimeServices.Invoke(typeof(GUI), "Button", new object[] { (object)new Rect((float)(maxwidth / 2 - 240), (float)(0), (float)120, (float)60), gamebutton }, typeof(MonoBehaviour))))
+                if (RuntimeServices.ToBool(UnityRuntimeServices.Invoke(typeof(GUI), "Button", new object[] { new Rect(maxwidth / 2 - 240, 0, 120, 60), gamebutton }, typeof(MonoBehaviour))))
                 {
-                    if ((bool)finishtext)
+                    if (finishtext)
                     {
                         finishtext.text = string.Empty;
                     }
@@ -183,13 +183,13 @@ public class GUINavegation : MonoBehaviour
                 GUI.skin = skincenter;
                 if (Application.loadedLevelName == "Settings")
                 {
-                    GUI.SelectionGrid(new Rect((float)(maxwidth / 2 - 120), (float)(0), (float)120, (float)60), 0, new string[] { (string)"Settings" }, 1);
+                    GUI.SelectionGrid(new Rect(maxwidth / 2 - 120, 0, 120, 60), 0, new string[] { "Settings" }, 1);
                 }
                 else
                 {
-                    if (GUI.Button(new Rect((float)(maxwidth / 2 - 120), (float)(0), (float)120, (float)60), "Settings"))
+                    if (GUI.Button(new Rect(maxwidth / 2 - 120, 0, 120, 60), "Settings"))
                     {
-                        if ((bool)finishtext)
+                        if (finishtext)
                         {
                             finishtext.text = string.Empty;
                         }
@@ -199,13 +199,13 @@ public class GUINavegation : MonoBehaviour
                 }
                 if (Application.loadedLevelName == "Instructions")
                 {
-                    GUI.SelectionGrid(new Rect((float)(maxwidth / 2), (float)(0), (float)120, (float)60), 0, new string[] { (string)"Instructions" }, 1);
+                    GUI.SelectionGrid(new Rect(maxwidth / 2, 0, 120, 60), 0, new string[] { "Instructions" }, 1);
                 }
                 else
                 {
-                    if (GUI.Button(new Rect((float)(maxwidth / 2), (float)(0), (float)120, (float)60), "Instructions"))
+                    if (GUI.Button(new Rect(maxwidth / 2, 0, 120, 60), "Instructions"))
                     {
-                        if ((bool)finishtext)
+                        if (finishtext)
                         {
                             finishtext.text = string.Empty;
                         }
@@ -215,13 +215,13 @@ public class GUINavegation : MonoBehaviour
                 GUI.skin = skinright;
                 if (Application.loadedLevelName == "About")
                 {
-                    GUI.SelectionGrid(new Rect((float)(maxwidth / 2 + 120), (float)(0), (float)120, (float)60), 0, new string[] { (string)"About" }, 1);
+                    GUI.SelectionGrid(new Rect(maxwidth / 2 + 120, 0, 120, 60), 0, new string[] { "About" }, 1);
                 }
                 else
                 {
-                    if (GUI.Button(new Rect((float)(maxwidth / 2 + 120), (float)(0), (float)120, (float)60), "About"))
+                    if (GUI.Button(new Rect(maxwidth / 2 + 120, 0, 120, 60), "About"))
                     {
-                        if ((bool)finishtext)
+                        if (finishtext)
                         {
                             finishtext.text = string.Empty;
                         }
@@ -236,18 +236,18 @@ public class GUINavegation : MonoBehaviour
             GUI.skin = skinalone;
             if (finished && messagenabler)
             {
-                GUI.Label(new Rect((float)(maxwidth / 2 - 200), (float)(maxheight / 2 - 150), (float)400, (float)300), string.Empty, (GUIStyle)"box");
+                GUI.Label(new Rect(maxwidth / 2 - 200, maxheight / 2 - 150, 400, 300), string.Empty, (GUIStyle)"box");
                 if (!GUIQuabetix.server)
                 {
-                    GUI.Label(new Rect((float)(maxwidth / 2 - 120), (float)(maxheight / 2 - 80), (float)260, (float)100), GUITimer.playAgainMessage + "Do you want to start a new race?");
-                    if (GUI.Button(new Rect((float)(maxwidth / 2 - 70), (float)(maxheight / 2 + 40), (float)60, (float)60), "Yes"))
+                    GUI.Label(new Rect(maxwidth / 2 - 120, maxheight / 2 - 80, 260, 100), GUITimer.playAgainMessage + "Do you want to start a new race?");
+                    if (GUI.Button(new Rect(maxwidth / 2 - 70, maxheight / 2 + 40, 60, 60), "Yes"))
                     {
                         finished = false;
                         GUIQuabetix.restartGame = true;
                         sameisland = true;
                         gamestate = "RESTARTONLINE";
                     }
-                    if (GUI.Button(new Rect((float)(maxwidth / 2 + 10), (float)(maxheight / 2 + 40), (float)60, (float)60), "No"))
+                    if (GUI.Button(new Rect(maxwidth / 2 + 10, maxheight / 2 + 40, 60, 60), "No"))
                     {
                         finished = true;
                         messagenabler = false;
@@ -259,10 +259,10 @@ public class GUINavegation : MonoBehaviour
                 }
                 else
                 {
-                    GUI.Label(new Rect((float)(maxwidth / 2 - 120), (float)(maxheight / 2 - 80), (float)240, (float)100), GUITimer.playAgainMessage + "Please wait until the other player accepts to start over.");
+                    GUI.Label(new Rect(maxwidth / 2 - 120, maxheight / 2 - 80, 240, 100), GUITimer.playAgainMessage + "Please wait until the other player accepts to start over.");
                     sameisland = true;
                     gamestate = "RESTARTONLINE";
-                    if (GUI.Button(new Rect((float)(maxwidth / 2 - 60), (float)(maxheight / 2 + 40), (float)120, (float)60), "Cancel"))
+                    if (GUI.Button(new Rect(maxwidth / 2 - 60, maxheight / 2 + 40, 120, 60), "Cancel"))
                     {
                         finished = true;
                         messagenabler = false;
@@ -277,13 +277,13 @@ public class GUINavegation : MonoBehaviour
     }
     public virtual void ChatWindow(int windowID)
     {
-        if (GUI.Button(new Rect((float)5, (float)5, (float)10, (float)10), string.Empty))
+        if (GUI.Button(new Rect(5, 5, 10, 10), string.Empty))
         {
             showchat = false;
         }
-        GUI.Label(new Rect((float)5, (float)20, chatwindowRect.width - 10, chatwindowRect.height - 55), chatLog, chatStyle);
-        myText = GUI.TextField(new Rect((float)5, chatwindowRect.height - 25, chatwindowRect.width - 50, (float)20), myText);
-        if (GUI.Button(new Rect(chatwindowRect.width - 45, chatwindowRect.height - 25, (float)42, (float)20), "Send"))
+        GUI.Label(new Rect(5, 20, chatwindowRect.width - 10, chatwindowRect.height - 55), chatLog, chatStyle);
+        myText = GUI.TextField(new Rect(5, chatwindowRect.height - 25, chatwindowRect.width - 50, 20), myText);
+        if (GUI.Button(new Rect(chatwindowRect.width - 45, chatwindowRect.height - 25, 42, 20), "Send"))
         {
             if (myText != string.Empty)
             {
@@ -297,7 +297,7 @@ public class GUINavegation : MonoBehaviour
             Vector2 vector = new Vector2(chatwindowRect.x + chatwindowRect.width / 2f, chatwindowRect.y + chatwindowRect.height / 2f);
             if (!rect.Contains(vector))
             {
-                chatwindowRect = new Rect((float)(maxwidth / 2 - 100), (float)(maxheight / 2 - 150), (float)200, (float)300);
+                chatwindowRect = new Rect(maxwidth / 2 - 100, maxheight / 2 - 150, 200, 300);
             }
         }
     }
@@ -327,7 +327,7 @@ public class GUINavegation : MonoBehaviour
         }
         if (theresult == null)
         {
-            yield return new WaitForSeconds(((float)(2)));
+            yield return new WaitForSeconds(2);
             macaddress_post = new WWW(GUIAbout.thepaddress, myform);
             yield return macaddress_post;
             if (!string.IsNullOrEmpty(macaddress_post.error))

@@ -158,17 +158,17 @@ public class GUISettingss : MonoBehaviour
 		}
 		prevGame = selectionGame;
 		GUI.skin = skinrest;
-		GUI.DrawTexture(new Rect((float)(width / 2 - 460), (float)(height / 2 - 140), 400, 400), rendTexture, ScaleMode.StretchToFill, false, 0);
-		GUI.DrawTexture(new Rect((float)(width / 2 - 460), (float)(height / 2 - 140), 360, 360), trackTexture[selectionGame], ScaleMode.StretchToFill, true, 0);
+		GUI.DrawTexture(new Rect(width / 2 - 460, height / 2 - 140, 400, 400), rendTexture, ScaleMode.StretchToFill, false, 0);
+		GUI.DrawTexture(new Rect(width / 2 - 460, height / 2 - 140, 360, 360), trackTexture[selectionGame], ScaleMode.StretchToFill, true, 0);
 		if (selectIsland == 2 && countercourse || selectIsland != 2 && !countercourse)
 		{
-			GUI.DrawTexture(new Rect((float)(width / 2 - 310), (float)(height / 2 - 90), 60, 30), raceLeft, ScaleMode.StretchToFill, true, 0);
+			GUI.DrawTexture(new Rect(width / 2 - 310, height / 2 - 90, 60, 30), raceLeft, ScaleMode.StretchToFill, true, 0);
 		}
 		else
 		{
-			GUI.DrawTexture(new Rect((float)(width / 2 - 310), (float)(height / 2 - 90), 60, 30), raceRight, ScaleMode.StretchToFill, true, 0);
+			GUI.DrawTexture(new Rect(width / 2 - 310, height / 2 - 90, 60, 30), raceRight, ScaleMode.StretchToFill, true, 0);
 		}
-		if (GUI.Button(new Rect((float)(width / 2 - 600), (float)(height / 2 - 140), 120, 60), "Island"))
+		if (GUI.Button(new Rect(width / 2 - 600, height / 2 - 140, 120, 60), "Island"))
 		{
 			selectIsland++;
 			if (selectIsland > Island.Length - 1)
@@ -176,7 +176,7 @@ public class GUISettingss : MonoBehaviour
 				selectIsland = 0;
 			}
 		}
-		if (GUI.Button(new Rect((float)(width / 2 - 600), (float)(height / 2 - 60), 120, 60), "Track"))
+		if (GUI.Button(new Rect(width / 2 - 600, height / 2 - 60, 120, 60), "Track"))
 		{
 			selectTrack++;
 			if (selectTrack > Track.Length - 1)
@@ -194,10 +194,10 @@ public class GUISettingss : MonoBehaviour
 			countercourse = false;
 		}
 		GUI.skin.label.alignment = TextAnchor.UpperCenter;
-		GUI.Label(new Rect((float)(width / 2 - 470), (float)(height / 2 - 140), 400, 60), new StringBuilder().Append(Island[selectIsland]).Append(" Island\nTrack ").Append(Track[selectTrack])
+		GUI.Label(new Rect(width / 2 - 470, height / 2 - 140, 400, 60), new StringBuilder().Append(Island[selectIsland]).Append(" Island\nTrack ").Append(Track[selectTrack])
 			.ToString());
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
-		if (GUI.Button(new Rect((float)(width / 2 - 600), (float)(height / 2 + 20), 120, 60), "Car"))
+		if (GUI.Button(new Rect(width / 2 - 600, height / 2 + 20, 120, 60), "Car"))
 		{
 			selectCar++;
 			if (selectCar > Car.Length - 1)
@@ -205,7 +205,7 @@ public class GUISettingss : MonoBehaviour
 				selectCar = 0;
 			}
 		}
-		if (GUI.Button(new Rect((float)(width / 2 - 600), (float)(height / 2 + 100), 120, 60), "Color"))
+		if (GUI.Button(new Rect(width / 2 - 600, height / 2 + 100, 120, 60), "Color"))
 		{
 			selectedColor++;
 			if (selectedColor > 8)
@@ -218,20 +218,20 @@ public class GUISettingss : MonoBehaviour
 			GUI.enabled = false;
 		}
 		GUI.skin = skintop;
-		selectionMode = GUI.SelectionGrid(new Rect((float)(width / 2 + 230), (float)(height / 2 - 140), 120, 60), selectionMode, new string[] { GameMode[0] }, 1);
+		selectionMode = GUI.SelectionGrid(new Rect(width / 2 + 230, height / 2 - 140, 120, 60), selectionMode, new string[] { GameMode[0] }, 1);
 		GUI.skin = skinmiddle;
-		selectionMode = 1 + GUI.SelectionGrid(new Rect((float)(width / 2 + 230), (float)(height / 2 - 80), 120, 60), selectionMode - 1, new string[] { GameMode[1] }, 1);
+		selectionMode = 1 + GUI.SelectionGrid(new Rect(width / 2 + 230, height / 2 - 80, 120, 60), selectionMode - 1, new string[] { GameMode[1] }, 1);
 		GUI.skin = skinbottom;
-		selectionMode = 2 + GUI.SelectionGrid(new Rect((float)(width / 2 + 230), (float)(height / 2 - 20), 120, 60), selectionMode - 2, new string[] { GameMode[2] }, 1);
+		selectionMode = 2 + GUI.SelectionGrid(new Rect(width / 2 + 230, height / 2 - 20, 120, 60), selectionMode - 2, new string[] { GameMode[2] }, 1);
 		if (disabled)
 		{
 			GUI.enabled = true;
 		}
 		if (selectionMode < 2)
 		{
-			GUI.Label(new Rect((float)(width / 2 - 100), (float)(height / 2 - 140), 270, 180), islandTexture[selectionGame], string.Empty);
+			GUI.Label(new Rect(width / 2 - 100, height / 2 - 140, 270, 180), islandTexture[selectionGame], string.Empty);
 			GUI.skin = skinImage;
-			if (GUI.Button(new Rect((float)(width / 2 - 100), (float)(height / 2 - 140), 270, 180), string.Empty))
+			if (GUI.Button(new Rect(width / 2 - 100, height / 2 - 140, 270, 180), string.Empty))
 			{
 				GUINavegation.loadgame = true;
 			}
@@ -294,7 +294,7 @@ public class GUISettingss : MonoBehaviour
 				GUI.skin = skinImage;
 				GUI.Label(new Rect(width * 0.5f - 100, height * 0.5f - 140, 300, 230), string.Empty);
 				GUI.skin = skinrest;
-				GUIQuabetix.scrollViewVector = GUI.BeginScrollView(new Rect(width * 0.5f - 90, (float)((float)height / 2f - 122f), 271f, 194f), GUIQuabetix.scrollViewVector, new Rect(0, 0, 255, GUIQuabetix.friendslist.Length * 40));
+				GUIQuabetix.scrollViewVector = GUI.BeginScrollView(new Rect(width * 0.5f - 90, height / 2f - 122f, 271f, 194f), GUIQuabetix.scrollViewVector, new Rect(0, 0, 255, GUIQuabetix.friendslist.Length * 40));
 				GUI.skin = skinOnlineStatus;
 				if (GUI.Button(new Rect(10, GUIQuabetix.selectfriend * 40, 240, 40), string.Empty))
 				{
@@ -395,13 +395,13 @@ public class GUISettingss : MonoBehaviour
 			}
 		}
 		GUI.skin = skinrest;
-		music = GUI.Toggle(new Rect((float)(width / 2 + 400), (float)(height / 2 - 140), 200, 60), music, "Play Music");
-		noshadows = GUI.Toggle(new Rect((float)(width / 2 + 400), (float)(height / 2 - 60), 200, 60), noshadows, "Faster Render");
+		music = GUI.Toggle(new Rect(width / 2 + 400, height / 2 - 140, 200, 60), music, "Play Music");
+		noshadows = GUI.Toggle(new Rect(width / 2 + 400, height / 2 - 60, 200, 60), noshadows, "Faster Render");
 		if (selectionMode != 1)
 		{
 			GUI.enabled = false;
 		}
-		proracer = GUI.Toggle(new Rect((float)(width / 2 + 400), (float)(height / 2 + 20), 200, 60), proracer, "Pro Racer");
+		proracer = GUI.Toggle(new Rect(width / 2 + 400, height / 2 + 20, 200, 60), proracer, "Pro Racer");
 		if (selectionMode != 1)
 		{
 			GUI.enabled = true;
@@ -410,7 +410,7 @@ public class GUISettingss : MonoBehaviour
 		{
 			GUI.enabled = false;
 		}
-		newisland = GUI.Toggle(new Rect((float)(width / 2 + 400), (float)(height / 2 + 100), 200, 60), newisland, "New Island");
+		newisland = GUI.Toggle(new Rect(width / 2 + 400, height / 2 + 100, 200, 60), newisland, "New Island");
 		if (selectIsland != 0)
 		{
 			GUI.enabled = true;
@@ -427,7 +427,7 @@ public class GUISettingss : MonoBehaviour
 		GUI.skin = skinrest;
 		if (!object.Equals(PlayIntroSound.publmayorversion, PlayIntroSound.mayorversion) && !GUIAbout.macappstore)
 		{
-			if (GUI.Button(new Rect((float)(width / 2 - 120), (float)(height - 60), 240, 60), "Download New Version"))
+			if (GUI.Button(new Rect(width / 2 - 120, height - 60, 240, 60), "Download New Version"))
 			{
 				if (Application.platform == RuntimePlatform.OSXPlayer)
 				{

@@ -97,7 +97,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         connectedtoserver = false;
         serverready = false;
         serverinitialized = false;
-        leaveTime = (float)0;
+        leaveTime = 0;
         GUISettingss.disabled = false;
         restartGame = false;
         invited = string.Empty;
@@ -321,7 +321,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         {
             doneTesting = false;
             errorstring = Boo.Lang.Runtime.RuntimeServices.op_Addition(Boo.Lang.Runtime.RuntimeServices.op_Addition("Error: ", myPubIPWWW.error), " Please check your network and try again.");
-            yield return new UnityEngine.WaitForSeconds((float)3);
+            yield return new UnityEngine.WaitForSeconds(3);
             errorstring = string.Empty;
             GUISettingss.disabled = false;
             yield break;
@@ -339,7 +339,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         {
             doneTesting = false;
             errorstring = Boo.Lang.Runtime.RuntimeServices.op_Addition("Error: ", connectionError);
-            yield return new UnityEngine.WaitForSeconds((float)3);
+            yield return new UnityEngine.WaitForSeconds(3);
             errorstring = string.Empty;
             GUISettingss.disabled = false;
             allTests = false;
@@ -347,7 +347,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         }
         else
         {
-            yield return new UnityEngine.WaitForSeconds((float)3);
+            yield return new UnityEngine.WaitForSeconds(3);
             GUISettingss.disabled = false;
             StartCoroutine(Login());
             allTests = true;
@@ -366,7 +366,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         invited = string.Empty;
         invitedby = string.Empty;
         errorstring = "Connection timed out. Please try again.";
-        yield return new UnityEngine.WaitForSeconds((float)3);
+        yield return new UnityEngine.WaitForSeconds(3);
         errorstring = string.Empty;
         yield break;
     }
@@ -489,7 +489,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
         while (loggedin && UnityEngine.Application.loadedLevelName == "Settings")
         {
                 yield return StartCoroutine(Beam()); 
-                yield return new UnityEngine.WaitForSeconds((float)2);
+                yield return new UnityEngine.WaitForSeconds(2);
 
         }
         
@@ -738,7 +738,7 @@ public class GUIQuabetix : UnityEngine.MonoBehaviour
 
     public virtual IEnumerator FadeMessage()
     {
-        yield return new UnityEngine.WaitForSeconds((float)3);
+        yield return new UnityEngine.WaitForSeconds(3);
         errorstring = string.Empty;
         yield break;
     }
